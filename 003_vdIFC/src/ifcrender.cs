@@ -451,7 +451,7 @@ namespace vdIFC
                 GeometryGym.Ifc.IfcSurfaceTexture surfaceTexture = null;
                 // penstyle is not checked for null here, unlike in Transparency and color.
                 var matbind = penstyle.MaterialBind;
-                if (matbind != null && ifcrend.mexportprops.IFCVersion >= IfcVersion.IFC2x3)
+                if (matbind != null && ifcrend.mexportprops.IFCVersion >= IFCVersionEnum.IFC3)
                 {
                     // Textures are cached per image so that styles sharing an image reuse one
                     // texture object in the model.
@@ -533,7 +533,7 @@ namespace vdIFC
                             pStyleList.Add(new GeometryGym.Ifc.IfcSurfaceStyle(new GeometryGym.Ifc.IfcSurfaceStyleWithTextures(surfaceTexture)));
                         }
                         GeometryGym.Ifc.IfcStyledItem styledItem = null;
-                        if (ifcrend.mexportprops.IFCVersion >= IfcVersion.IFC2x3)
+                        if (ifcrend.mexportprops.IFCVersion >= IFCVersionEnum.IFC3)
                             styledItem = new GeometryGym.Ifc.IfcStyledItem(new GeometryGym.Ifc.IfcPresentationStyleAssignment(pStyleList));
                         else
                             styledItem = new GeometryGym.Ifc.IfcStyledItem(surfaceStyle);

@@ -906,7 +906,7 @@ namespace vdIFC
 			if (exportprops == null)
 				exportprops = new vdIFCExportProperties();
 
-			GeometryGym.Ifc.ModelView modelview = exportprops.IFCVersion == IFCVersionSupport.IFC2x3 ? GeometryGym.Ifc.ModelView.Ifc2x3CoordinationView : GeometryGym.Ifc.ModelView.Ifc4ReferenceView;
+			GeometryGym.Ifc.ModelView modelview = exportprops.IFCVersion == IFCVersionEnum.IFC3 ? GeometryGym.Ifc.ModelView.Ifc2x3CoordinationView : GeometryGym.Ifc.ModelView.Ifc4ReferenceView;
 			GeometryGym.Ifc.DatabaseIfc dbIfc = new GeometryGym.Ifc.DatabaseIfc(false, modelview);
 
 
@@ -1459,7 +1459,7 @@ namespace vdIFC
 					render.GlobalProperties.EdgeEffect = this.RenderProperties.EdgeEffect;
 				}
 
-				if (this.RenderProperties.SelectionMode == IFCSelectionModeType.Document)
+				if (this.RenderProperties.SelectionMode == vdIFCRenderProperties.SelectionFlag.Document)
 				{
 					// In Document selection mode the whole figure is pushed as the picked object,
 					// so selecting any part selects the document.
@@ -1479,7 +1479,7 @@ namespace vdIFC
 					ifcrender.DrawEntities(ents, render);
 				}
 
-				if (this.RenderProperties.SelectionMode == IFCSelectionModeType.Document)
+				if (this.RenderProperties.SelectionMode == vdIFCRenderProperties.SelectionFlag.Document)
 				{
 					render.PopDrawFigureList();
 				}
@@ -1517,7 +1517,7 @@ namespace vdIFC
 		/// </summary>
 		public override bool AddToSelection(VectorDraw.Professional.vdCollections.vdSelection set, bool checkExisting, vdSelection.AddItemCheck checking)
 		{
-			if (RenderProperties.SelectionMode == IFCSelectionModeType.Document)
+			if (RenderProperties.SelectionMode == vdIFCRenderProperties.SelectionFlag.Document)
 			{
 				return true;
 			}

@@ -28,7 +28,7 @@ namespace vdIFC
         private SelectionFlag mSelectionMode = SelectionFlag.Product;
 
         /// <summary>
-        /// <para>Flags for selection outlines inside 3d renderer. Two options are available [Product | Single]</para>
+        /// <para>Flags for selection outlines inside 3d renderer. Three options are available [Product | Single | Document]</para>
         /// </summary>
         [ComVisible(true)]
         public enum SelectionFlag
@@ -41,6 +41,10 @@ namespace vdIFC
             /// <para>Selection outlines are drawn for the bounding box of the products</para>
             /// </summary>
             Product = 1,
+            /// <summary>
+            /// <para>The whole IFC document is selected as one figure</para>
+            /// </summary>
+            Document = 2,
         }
         /// <summary>
         /// <para>Constructor.</para>

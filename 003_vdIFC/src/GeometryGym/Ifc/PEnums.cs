@@ -318,6 +318,10 @@ namespace vdIFC
     /// </summary>
     [System.Runtime.InteropServices.ComVisible(true)]
     public enum IFCVersionEnum { IFC3, IFC4 }
+    [System.Runtime.InteropServices.ComVisible(true), System.Runtime.InteropServices.Guid("3C0E6A52-8D47-4F1B-9B2E-71A5D0C4E9F3")]
+    public interface IvdIFCBaseObject : IIFCDocument, IClonable, System.ICloneable
+    {
+    };
     [System.Runtime.InteropServices.ComVisible(true), System.Runtime.InteropServices.Guid("8084B9F5-EFC6-4A1B-A007-1E7A64503B71")]
     public interface IIFCGlobalId
     {
