@@ -124,23 +124,23 @@ namespace vdIFC
 		}
 
 		[VectorDraw.Serialize.GlobalizedCategory("IFC")]
-		public VectorDraw.Professional.Constants.LengthUnits LUnits { get { return Project.Units.LUnits; } }
+		public LengthUnits LUnits { get { return Project.Units.LUnits; } }
 
 		/// <summary>
 		/// Metres per unit for the given length unit, e.g. Millimetre gives 0.001 and Inch gives
 		/// 0.0254. Any unit not listed is treated as metres.
 		/// </summary>
-		internal static double UnitScale(VectorDraw.Professional.Constants.LengthUnits lunit)
+		internal static double UnitScale(LengthUnits lunit)
 		{
 			switch (lunit)
 			{
-				case VectorDraw.Professional.Constants.LengthUnits.Centimetre:
+				case LengthUnits.Centimetre:
 					return 0.01;
-				case VectorDraw.Professional.Constants.LengthUnits.Millimetre:
+				case LengthUnits.Millimetre:
 					return 0.001;
-				case VectorDraw.Professional.Constants.LengthUnits.Foot:
+				case LengthUnits.Foot:
                     return GeometryGym.Ifc.IfcUnitAssignment.FeetToMetre;
-				case VectorDraw.Professional.Constants.LengthUnits.Inch:
+				case LengthUnits.Inch:
 					return 0.0254;
 				default:
 					return 1;
@@ -231,7 +231,7 @@ namespace vdIFC
 			this.setDocumentDefaults();
 		}
 
-		internal vdIFCDocument(VectorDraw.Professional.Constants.LengthUnits lengthUnits)
+		internal vdIFCDocument(LengthUnits lengthUnits)
 			: this()
 		{
 			this.Project.Units.InitLengthUnits(lengthUnits);
@@ -898,9 +898,9 @@ namespace vdIFC
 			{
 				vdDocumentComponent comp = this.ToVDFComponent();
 				if (comp == null) return false;
-				bool ret = comp.Document.SaveAs(filename);
+				bool saved = comp.Document.SaveAs(filename);
 				comp.Dispose();
-				return ret;
+				return saved;
 			}
 
 			if (exportprops == null)
@@ -926,7 +926,7 @@ namespace vdIFC
 			ifcProject.Description = Project.Description;
 
 			ifcProject.UnitsInContext = new GeometryGym.Ifc.IfcUnitAssignment(dbIfc);
-			foreach (var item in Project.Units)
+			foreach (vdIFCUnit item in Project.Units)
 			{
 				ifcProject.UnitsInContext.AddUnit(item.ToIFCUNIT(dbIfc));
 			}
@@ -938,7 +938,7 @@ namespace vdIFC
 			Project.PropertiesGroup.FillIFCXproperties(ifcProject);
 
 			GeometryGym.Ifc.IfcSite ifcSite = null;
-			foreach (var site in this.Project.Sites)
+			foreach (vdIFCSite site in this.Project.Sites)
 			{
 				if (site.Deleted) continue;
 				ifcSite = new GeometryGym.Ifc.IfcSite(dbIfc, site.Name);

@@ -16,7 +16,7 @@ namespace vdIFC
     [Guid("2AF55744-3CC3-4679-8920-7CB0EC86F7D2")]
     [ClassInterface(ClassInterfaceType.None)]
     [ComDefaultInterface(typeof(IvdIFCSite))]
-    public sealed class vdIFCSite : vdIFCBaseObject, INamedObject, IvdIFCSite
+    public sealed class vdIFCSite : vdIFCBaseObject, INamedObject, IvdIFCSite, ISetIFCGlobalId
     {
         public vdIFCSite()
         {

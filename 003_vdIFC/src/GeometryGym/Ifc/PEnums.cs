@@ -23,6 +23,7 @@ using VectorDraw.Professional.TXTypes;
 using VectorDraw.Professional.Constants;
 using SortPropertyHash = System.Collections.Generic.Dictionary<string, VectorDraw.Professional.vdCollections.vdXProperty>;
 using System.Collections;
+using GPS = VectorDraw.Geometry.GPS;
 
 namespace GeometryGym.Ifc
 {
