@@ -289,9 +289,7 @@ namespace vdIFC
 				address.PostalCode = ifcbuilding.BuildingAddress.PostalCode;
 				address.Region = ifcbuilding.BuildingAddress.Region;
 				address.Town = ifcbuilding.BuildingAddress.Town;
-				// The building's address is stored on the site, replacing any site address already
-				// set.
-				site.Address = address;
+				building.Address = address;
 			}
 
 			vdIFCProduct ifcproduct;

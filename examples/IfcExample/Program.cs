@@ -66,8 +66,9 @@ namespace IfcExample
             foreach (vdIFCProduct product in products)
             {
                 Console.WriteLine(indent + product.IFCType + " '" + product.Name + "' " + product.IFCGlobalId + ", entities: " + product.Entities.Count);
-                foreach (vdIFCProduct connection in product.Connections)
-                    Console.WriteLine(indent + "  connection: " + connection.IFCType + " '" + connection.Name + "'");
+                if (product.Connections != null)
+                    foreach (vdIFCProduct connection in product.Connections)
+                        Console.WriteLine(indent + "  connection: " + connection.IFCType + " '" + connection.Name + "'");
                 foreach (vdIFCProperties properties in product.PropertiesGroup)
                     Console.WriteLine(indent + "  properties: " + properties.Name);
             }

@@ -5,14 +5,6 @@ using VectorDraw.Professional.vdObjects;
 
 namespace VectorDraw.Professional.Constants
 {
-    public enum LengthUnits
-    {
-        Metre,
-        Centimetre,
-        Millimetre,
-        Foot,
-        Inch,
-    }
     public enum VdConstHorJust
     {
         Left,
@@ -131,49 +123,49 @@ namespace VectorDraw.Professional.UndoRedo
 namespace VectorDraw.Professional.Threading
 {
     /// <summary>Holds no members: it only makes the imported namespace exist.</summary>
-    internal static class NamespaceAnchor
+    internal static partial class NamespaceAnchor
     {
     }
 }
 namespace VectorDraw.Professional.TXTypes
 {
     /// <summary>Holds no members: it only makes the imported namespace exist.</summary>
-    internal static class NamespaceAnchor
+    internal static partial class NamespaceAnchor
     {
     }
 }
 namespace VectorDraw.Professional.ObjInspector
 {
     /// <summary>Holds no members: it only makes the imported namespace exist.</summary>
-    internal static class NamespaceAnchor
+    internal static partial class NamespaceAnchor
     {
     }
 }
 namespace VectorDraw.Professional.VectorObjects
 {
     /// <summary>Holds no members: it only makes the imported namespace exist.</summary>
-    internal static class NamespaceAnchor
+    internal static partial class NamespaceAnchor
     {
     }
 }
 namespace VectorDraw.Professional.vdColors
 {
     /// <summary>Holds no members: it only makes the imported namespace exist.</summary>
-    internal static class NamespaceAnchor
+    internal static partial class NamespaceAnchor
     {
     }
 }
 namespace VectorDraw.Professional.vdCommandLine
 {
     /// <summary>Holds no members: it only makes the imported namespace exist.</summary>
-    internal static class NamespaceAnchor
+    internal static partial class NamespaceAnchor
     {
     }
 }
 namespace VectorDraw.Actions
 {
     /// <summary>Holds no members: it only makes the imported namespace exist.</summary>
-    internal static class NamespaceAnchor
+    internal static partial class NamespaceAnchor
     {
     }
 }

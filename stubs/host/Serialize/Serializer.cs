@@ -96,16 +96,16 @@ namespace VectorDraw.Serialize
                 Vertex p = (Vertex)v;
                 e.Value = Nums(p.x, p.y, p.z, p.Bulge);
             }
-            else if (v is gPoint)
-            {
-                kind = "pt";
-                gPoint p = (gPoint)v;
-                e.Value = Nums(p.x, p.y, p.z);
-            }
             else if (v is Vector)
             {
                 kind = "vec";
                 Vector p = (Vector)v;
+                e.Value = Nums(p.x, p.y, p.z);
+            }
+            else if (v is gPoint)
+            {
+                kind = "pt";
+                gPoint p = (gPoint)v;
                 e.Value = Nums(p.x, p.y, p.z);
             }
             else if (v is Matrix)

@@ -1,0 +1,147 @@
+// Replacement of the IFC toolkit: relations (aggregation, containment, voids, fills, property and type definitions, declarations); each fills the inverse lists of what it relates. Own code written from the callers in 003_vdIFC; see README.
+using System.Collections.Generic;
+
+namespace GeometryGym.Ifc
+{
+    public abstract partial class IfcRelationship : IfcRoot
+    {
+        protected IfcRelationship() { }
+        protected IfcRelationship(DatabaseIfc db) : base(db) { }
+    }
+
+    public partial class IfcRelAggregates : IfcRelationship
+    {
+        internal IfcRelAggregates() { }
+        internal IfcRelAggregates(IfcObjectDefinition relating, IfcObjectDefinition related) : this(relating.Database, null, null, relating, related) { }
+        public IfcRelAggregates(DatabaseIfc db, string name, string description, IfcObjectDefinition relating, IfcObjectDefinition related) : base(db)
+        {
+            Name = name;
+            Description = description;
+            RelatingObject = relating;
+            RelatedObjects.Add(related);
+            Initialize();
+        }
+        public IfcObjectDefinition RelatingObject { get; set; }
+        public List<IfcObjectDefinition> RelatedObjects { get; private set; } = new List<IfcObjectDefinition>();
+        protected internal override void Initialize()
+        {
+            if (RelatingObject != null)
+                RelatingObject.mIsDecomposedBy.Add(this);
+            foreach (IfcObjectDefinition o in RelatedObjects)
+                o.Decomposes = this;
+        }
+        protected internal override string[] StepAttributes(ReleaseVersion release) { return Extend(base.StepAttributes(release), "RelatingObject", "RelatedObjects"); }
+    }
+
+    public partial class IfcRelContainedInSpatialStructure : IfcRelationship
+    {
+        internal IfcRelContainedInSpatialStructure() { }
+        internal IfcRelContainedInSpatialStructure(IfcSpatialStructureElement structure, IfcProduct element) : base(structure.Database)
+        {
+            RelatingStructure = structure;
+            RelatedElements.Add(element);
+            Initialize();
+        }
+        public List<IfcProduct> RelatedElements { get; private set; } = new List<IfcProduct>();
+        public IfcSpatialStructureElement RelatingStructure { get; set; }
+        protected internal override void Initialize()
+        {
+            if (RelatingStructure != null)
+                RelatingStructure.mContainsElements.Add(this);
+        }
+        protected internal override string[] StepAttributes(ReleaseVersion release) { return Extend(base.StepAttributes(release), "RelatedElements", "RelatingStructure"); }
+    }
+
+    public partial class IfcRelVoidsElement : IfcRelationship
+    {
+        internal IfcRelVoidsElement() { }
+        internal IfcRelVoidsElement(IfcElement host, IfcFeatureElementSubtraction opening) : base(host.Database)
+        {
+            RelatingBuildingElement = host;
+            RelatedOpeningElement = opening;
+            Initialize();
+        }
+        public IfcElement RelatingBuildingElement { get; set; }
+        public IfcFeatureElementSubtraction RelatedOpeningElement { get; set; }
+        protected internal override void Initialize()
+        {
+            if (RelatingBuildingElement != null)
+                RelatingBuildingElement.mHasOpenings.Add(this);
+            if (RelatedOpeningElement != null)
+                RelatedOpeningElement.VoidsElements = this;
+        }
+        protected internal override string[] StepAttributes(ReleaseVersion release)
+        {
+            return Extend(base.StepAttributes(release), "RelatingBuildingElement", "RelatedOpeningElement");
+        }
+    }
+
+    /// <summary>An element filling an opening. Created, it links the element only; the caller adds it to the opening's fillings.</summary>
+    public partial class IfcRelFillsElement : IfcRelationship
+    {
+        internal IfcRelFillsElement() { }
+        public IfcRelFillsElement(IfcOpeningElement opening, IfcElement element) : base(opening.Database)
+        {
+            RelatingOpeningElement = opening;
+            RelatedBuildingElement = element;
+            element.mFillsVoids.Add(this);
+        }
+        public IfcOpeningElement RelatingOpeningElement { get; set; }
+        public IfcElement RelatedBuildingElement { get; set; }
+        protected internal override void Initialize()
+        {
+            if (RelatingOpeningElement != null)
+                RelatingOpeningElement.mHasFillings.Add(this);
+            if (RelatedBuildingElement != null)
+                RelatedBuildingElement.mFillsVoids.Add(this);
+        }
+        protected internal override string[] StepAttributes(ReleaseVersion release)
+        {
+            return Extend(base.StepAttributes(release), "RelatingOpeningElement", "RelatedBuildingElement");
+        }
+    }
+
+    public partial class IfcRelDefinesByProperties : IfcRelationship
+    {
+        internal IfcRelDefinesByProperties() { }
+        public IfcRelDefinesByProperties(IfcObjectDefinition related, IfcPropertySetDefinition definition) : base(related.Database)
+        {
+            RelatedObjects.Add(related);
+            RelatingPropertyDefinition = definition;
+            Initialize();
+        }
+        public List<IfcObjectDefinition> RelatedObjects { get; private set; } = new List<IfcObjectDefinition>();
+        public IfcPropertySetDefinition RelatingPropertyDefinition { get; set; }
+        protected internal override void Initialize()
+        {
+            foreach (IfcObjectDefinition o in RelatedObjects)
+                o.mIsDefinedBy.Add(this);
+        }
+        protected internal override string[] StepAttributes(ReleaseVersion release)
+        {
+            return Extend(base.StepAttributes(release), "RelatedObjects", "RelatingPropertyDefinition");
+        }
+    }
+
+    public partial class IfcRelDefinesByType : IfcRelationship
+    {
+        internal IfcRelDefinesByType() { }
+        public List<IfcObject> RelatedObjects { get; private set; } = new List<IfcObject>();
+        public IfcTypeObject RelatingType { get; set; }
+        protected internal override string[] StepAttributes(ReleaseVersion release) { return Extend(base.StepAttributes(release), "RelatedObjects", "RelatingType"); }
+    }
+
+    /// <summary>IFC4: the definitions (types...) declared in a context.</summary>
+    public partial class IfcRelDeclares : IfcRelationship
+    {
+        internal IfcRelDeclares() { }
+        public IfcContext RelatingContext { get; set; }
+        public List<IfcRoot> RelatedDefinitions { get; private set; } = new List<IfcRoot>();
+        protected internal override void Initialize()
+        {
+            if (RelatingContext != null)
+                RelatingContext.mDeclares.Add(this);
+        }
+        protected internal override string[] StepAttributes(ReleaseVersion release) { return Extend(base.StepAttributes(release), "RelatingContext", "RelatedDefinitions"); }
+    }
+}
