@@ -11,7 +11,8 @@ namespace GeometryGym.Ifc
     {
         /// <summary>
         /// Writes the header and every registered entity, in index order, with the attributes of this database's release.
-        /// An entity referred to but not registered is registered (and written) then. False when the file cannot be written.
+        /// An entity referred to but not registered in any database is registered (and written) then; one of another
+        /// database is written $. False when the file cannot be written.
         /// </summary>
         public bool WriteIFCFile(string filename, object document)
         {
@@ -99,24 +100,29 @@ namespace GeometryGym.Ifc
             else if (value is BaseClassIfc)
             {
                 BaseClassIfc entity = (BaseClassIfc)value;
-                if (entity.Database != this || entity.Index <= 0)
+                if (entity.Database == null)
                     appendObject(entity);
-                sb.Append('#').Append(entity.Index);
+                if (entity.Database == this)
+                    sb.Append('#').Append(entity.Index);
+                else
+                    sb.Append('$');
             }
             else if (value is IfcValue)
             {
                 object inner = ((IfcValue)value).Value;
-                if (declared == value.GetType())
-                {
+                if (inner is double && (double.IsNaN((double)inner) || double.IsInfinity((double)inner)))
+                    sb.Append('$');
+                else if (declared == value.GetType())
                     Write(sb, inner, inner == null ? null : inner.GetType(), false);
-                    return;
+                else
+                {
+                    string name = value is IfcOtherValue ? ((IfcOtherValue)value).StepName : value.GetType().Name.ToUpperInvariant();
+                    if (Release == BaseClassIfc.ReleaseVersion.IFC2x3 && value is IfcDateTime)
+                        name = "IFCLABEL";
+                    sb.Append(name).Append('(');
+                    Write(sb, inner, inner == null ? null : inner.GetType(), false);
+                    sb.Append(')');
                 }
-                string name = value is IfcOtherValue ? ((IfcOtherValue)value).StepName : value.GetType().Name.ToUpperInvariant();
-                if (Release == BaseClassIfc.ReleaseVersion.IFC2x3 && value is IfcDateTime)
-                    name = "IFCLABEL";
-                sb.Append(name).Append('(');
-                Write(sb, inner, inner == null ? null : inner.GetType(), false);
-                sb.Append(')');
             }
             else if (value is IList)
             {

@@ -16,7 +16,6 @@ namespace GeometryGym.Ifc
     {
         protected IfcValueBase(object value) { Value = value; }
         public object Value { get; private set; }
-        public override string ToString() { return Convert.ToString(Value, CultureInfo.InvariantCulture); }
     }
 
     /// <summary>A typed value read whose type has no class: keeps its STEP name and value so it is written back alike.</summary>

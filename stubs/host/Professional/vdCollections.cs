@@ -305,7 +305,6 @@ namespace VectorDraw.Professional.vdCollections
         public enum AddItemCheck
         {
             Nochecking = 0,
-            IsLockLayer = 1,
         }
         /// <summary>Adds figure; with checkExisting a figure already in the set is not added twice.</summary>
         public bool AddItem(vdFigure figure, bool checkExisting, AddItemCheck checking)

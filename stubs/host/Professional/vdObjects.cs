@@ -363,16 +363,15 @@ namespace VectorDraw.Professional.vdObjects
         public short Precision { get; set; } = 4;
     }
 
-    /// <summary>Kinds of units, named as the IFC unit kinds.</summary>
+    /// <summary>Kinds of units, named as the IFC unit kinds (units are matched to them by name).</summary>
     public enum UnitTypeEnum
     {
         USERDEFINED,
-        LENGTHUNIT,
-        AREAUNIT,
-        VOLUMEUNIT,
-        MASSUNIT,
-        TIMEUNIT,
-        PLANEANGLEUNIT,
+        ABSORBEDDOSEUNIT, AMOUNTOFSUBSTANCEUNIT, AREAUNIT, DOSEEQUIVALENTUNIT, ELECTRICCAPACITANCEUNIT, ELECTRICCHARGEUNIT,
+        ELECTRICCONDUCTANCEUNIT, ELECTRICCURRENTUNIT, ELECTRICRESISTANCEUNIT, ELECTRICVOLTAGEUNIT, ENERGYUNIT, FORCEUNIT,
+        FREQUENCYUNIT, ILLUMINANCEUNIT, INDUCTANCEUNIT, LENGTHUNIT, LUMINOUSFLUXUNIT, LUMINOUSINTENSITYUNIT,
+        MAGNETICFLUXDENSITYUNIT, MAGNETICFLUXUNIT, MASSUNIT, PLANEANGLEUNIT, POWERUNIT, PRESSUREUNIT, RADIOACTIVITYUNIT,
+        SOLIDANGLEUNIT, THERMODYNAMICTEMPERATUREUNIT, TIMEUNIT, VOLUMEUNIT,
     }
 
     /// <summary>The licence check. This stand-in grants no licence, so every check stays in force.</summary>

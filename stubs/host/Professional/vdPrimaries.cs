@@ -120,10 +120,9 @@ namespace VectorDraw.Professional.vdPrimaries
             ret.AddItem(Clone(null));
             return ret;
         }
+        /// <summary>Asks for a redraw of the figure's area (no view here: nothing happens).</summary>
         public virtual void Invalidate()
         {
-            if (Document != null)
-                Document.Invalidate(BoundingBox, 0.0);
         }
         public virtual vdRender.DrawStatus Draw(vdRender render)
         {
