@@ -205,7 +205,9 @@ namespace vdIFC
 			vdIFCDocument temp = _from as vdIFCDocument;
 			if (temp == null) return;
 			// The clone is taken through temp.Project, so a source whose project is null throws
-			// here.
+			// here. The replaced project is disposed, as in Init, so its ids leave this document.
+			if (this.mproject != null)
+				this.mproject.Dispose();
 			this.mproject = temp.Project.Clone() as vdIFCProject;
 			this.Project.SetIFCDocument(this);
 			this.mproject.InternalSetOwner(this);

@@ -261,7 +261,9 @@ namespace vdIFC
 
         public override string ToString()
         {
-            return string.Format("{0},{1},{2}", UnitType.ToString(), BaseUnitName, UnitScale.ToString());
+            // The scale is written with the serializer's number format, so that the comma between
+            // fields is never a decimal comma and FromString reads it back in any culture.
+            return string.Format("{0},{1},{2}", UnitType.ToString(), BaseUnitName, UnitScale.ToString(VectorDraw.Serialize.Activator.GetNumberFormat()));
         }
 
         /// <summary>
@@ -280,7 +282,7 @@ namespace vdIFC
                 mBaseUnitName = values[1];
             if (values.Length >= 3)
             {
-                double.TryParse(values[2], out mUnitScale);
+                double.TryParse(values[2], System.Globalization.NumberStyles.Float, VectorDraw.Serialize.Activator.GetNumberFormat(), out mUnitScale);
             }
         }
 

@@ -87,9 +87,11 @@ namespace vdIFC
                 return false;
             if (!mdictionary.ContainsKey(namedobj.Name))
                 return false;
+            // A name that already belongs to another entry is refused before the old key goes.
+            T other;
+            if (mdictionary.TryGetValue(newName, out other) && !ReferenceEquals(other, obj))
+                return false;
             mdictionary.Remove(namedobj.Name);
-            // Throws if newName already belongs to another entry, and by then the old key has been
-            // removed.
             mdictionary.Add(newName, obj);
             return true;
         }
