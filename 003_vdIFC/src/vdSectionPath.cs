@@ -1023,6 +1023,8 @@ namespace vdIFC
 
             Vector v1 = new Vector(p2, p1);
             Vector v2 = new Vector(p2, p3);
+            v1.Normalize();
+            v2.Normalize();
             Vector v3 = (v1 + v2) * 0.5;
 
             double edgescale = 1;
