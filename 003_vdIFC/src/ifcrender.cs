@@ -752,6 +752,9 @@ namespace vdIFC
             if (sender is IPolyface)
             {
                 textCoords = (sender as IPolyface).TexCoords;
+                // A polyface read without textures holds an empty list: it has no coordinates.
+                if (textCoords != null && textCoords.Count == 0)
+                    textCoords = null;
             }
             var ifcstyle = ifcstyleprops.getcurrentkey(this);
             // The matrix is cloned because the current matrix changes as drawing continues.

@@ -502,10 +502,10 @@ namespace vdIFC
 									foreach (var top in item.RelatedElements)
                                     {
 										// The element tagged "vdifceval" is the one that Save adds
-										// for unlicensed exports; it is skipped here and in the
-										// Extract pass below, so it is not read back into the
-										// model.
-										if (top is GeometryGym.Ifc.IfcElement && ((GeometryGym.Ifc.IfcElement)top).Tag == "vdifceval") continue;
+										// for unlicensed exports; it is marked as read and skipped
+										// here, so neither the Extract pass below nor the passes
+										// over all products read it back into the model.
+										if (top is GeometryGym.Ifc.IfcElement && ((GeometryGym.Ifc.IfcElement)top).Tag == "vdifceval") { Decomposed[top] = top; continue; }
 										ifcproduct = ReadIFCProduct(top, Decomposed);
 										if (ifcproduct != null)
 											site.Products.Add(ifcproduct);
