@@ -344,9 +344,9 @@ namespace vdIFC
                   if (color == null)
                     color = tmpStyled.PenColor.Clone() as vdColor;
                   color.MaterialImage = img;
-                  Matrix mt = GetMatrix(texture1.TextureTransform);
-                  // The texture transform is inverted before it is combined into the material
-                  // matrix.
+                  // The texture transform (optional, identity when absent) is inverted before it is
+                  // combined into the material matrix.
+                  Matrix mt = texture1.TextureTransform == null ? new Matrix() : GetMatrix(texture1.TextureTransform);
                   Matrix t = mt.GetInvertion();
                   color.MaterialMatrix =  color.MaterialMatrix * t;
                 }
@@ -1615,7 +1615,7 @@ namespace vdIFC
           fig3.FilletRadius(items.OuterFilletRadius);
         }
         // The inner loop is smaller by twice the wall. For example, 100 x 50 with wall 5 gives 90
-        // x 40. Both loops go into outercurves.
+        // x 40. It is added as a void.
         depth -= items.WallThickness * 2;
         width -= items.WallThickness * 2;
         items2 = new gPoints(new gPoint[] { new gPoint(-depth * 0.5, -width * 0.5), new gPoint(depth * 0.5, -width * 0.5), new gPoint(depth * 0.5, width * 0.5), new gPoint(-depth * 0.5, width * 0.5), new gPoint(-depth * 0.5, -width * 0.5) });
@@ -1627,7 +1627,7 @@ namespace vdIFC
         fig3.Transformby(mt);
         fig1.Transformby(mt);
         outercurves.AddItem(fig3);
-        outercurves.AddItem(fig1);
+        innercurves.AddItem(new vdArray<vdCurve>(new vdCurve[] { fig1 }));
       }
       else if (profile is IfcRectangleProfileDef)
       {
@@ -1719,8 +1719,8 @@ namespace vdIFC
       {
         IfcEllipseProfileDef items = profile as IfcEllipseProfileDef;
         Matrix mt = UtilsForOpen.PlaceMentMatrix(items.Position);
-        // The second semi axis is passed before the first.
-        vdEllipse ellipse = new vdEllipse(doc.Document, new gPoint(), items.mSemiAxis2, items.mSemiAxis1, 0,0, Globals.TwoPI);
+        // The first semi axis lies along the position's X axis.
+        vdEllipse ellipse = new vdEllipse(doc.Document, new gPoint(), items.mSemiAxis1, items.mSemiAxis2, 0,0, Globals.TwoPI);
         ellipse.Transformby(mt);
         outercurves.AddItem(ellipse);
       }
@@ -2185,9 +2185,10 @@ namespace vdIFC
         double scalex = 1;
         double scaley = 1;
         double scalez = 1;
-        // Scale defaults to 1. A non-uniform operator can then override the Y and Z scales.
+        // Scale defaults to 1 and applies to all three axes. A non-uniform operator can then
+        // override the Y and Z scales.
         if (!double.IsNaN(opMap.Scale))
-          scalex = opMap.Scale;
+          scalex = scaley = scalez = opMap.Scale;
         Matrix mt = new Matrix();
         if (opMap.Axis1 != null)
           mt.Xdir =  new Vector(opMap.Axis1.DirectionRatioX, opMap.Axis1.DirectionRatioY, opMap.Axis1.DirectionRatioZ);
@@ -2215,7 +2216,7 @@ namespace vdIFC
         vdBlock block = blockreference.Block;
         // The model matrix is applied after the mapping target. The block's own origin was already
         // built into its contents.
-        blockreference.Transformby(mm* mt);
+        blockreference.Transformby(mt * mm);
         blockreference.Layer = layer;
         fillstyle(doc, product, ritem, blockreference , tmpStyled);
         if (block != null)
