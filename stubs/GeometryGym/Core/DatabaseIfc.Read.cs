@@ -6,7 +6,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using System.Text.RegularExpressions;
 
 namespace GeometryGym.Ifc
@@ -83,7 +82,7 @@ namespace GeometryGym.Ifc
                     continue;
                 if (t.IsSubclassOf(typeof(BaseClassIfc)))
                     entities[t.Name.ToUpperInvariant()] = t;
-                else if (typeof(IfcValue).IsAssignableFrom(t) && t != typeof(IfcOtherValue))
+                else if (typeof(IfcValue).IsAssignableFrom(t))
                     values[t.Name.ToUpperInvariant()] = t;
             }
             mValueTypes = values;
@@ -93,7 +92,7 @@ namespace GeometryGym.Ifc
         /// <summary>
         /// The entity for a STEP name, or null when no class has it. Subtypes that add no attribute
         /// (...STANDARDCASE, ...ELEMENTEDCASE) are read as their supertype, and type objects without a class
-        /// (...TYPE, IFCDOORSTYLE, IFCWINDOWSTYLE) as IfcTypeProduct, whose attributes lead theirs.
+        /// (...TYPE but not a relation, IFCDOORSTYLE, IFCWINDOWSTYLE) as IfcTypeProduct, whose attributes lead theirs.
         /// </summary>
         static BaseClassIfc Create(string name)
         {
@@ -102,19 +101,10 @@ namespace GeometryGym.Ifc
             if (!mEntityTypes.TryGetValue(name, out type))
             {
                 string baseName = Regex.Replace(name, "(STANDARDCASE|ELEMENTEDCASE)$", "");
-                if (!mEntityTypes.TryGetValue(baseName, out type) && (name.EndsWith("TYPE") || name == "IFCDOORSTYLE" || name == "IFCWINDOWSTYLE"))
+                if (!mEntityTypes.TryGetValue(baseName, out type) && (name.EndsWith("TYPE") && !name.StartsWith("IFCREL") || name == "IFCDOORSTYLE" || name == "IFCWINDOWSTYLE"))
                     type = typeof(IfcTypeProduct);
             }
-            if (type == null)
-                return null;
-            try
-            {
-                return System.Activator.CreateInstance(type, true) as BaseClassIfc;
-            }
-            catch (MissingMethodException)
-            {
-                return null;
-            }
+            return type == null ? null : (BaseClassIfc)System.Activator.CreateInstance(type, true);
         }
 
         /// <summary>A field or property named by StepAttributes; Literal holds a fixed value ("*" or an enumeration) that is written as is.</summary>
@@ -142,11 +132,8 @@ namespace GeometryGym.Ifc
             Dictionary<Type, StepMember[]> cache = mMembers[(int)Release];
             Type type = entity.GetType();
             StepMember[] result;
-            lock (cache)
-            {
-                if (cache.TryGetValue(type, out result))
-                    return result;
-            }
+            if (cache.TryGetValue(type, out result))
+                return result;
             string[] names = entity.StepAttributes(Release) ?? new string[0];
             result = new StepMember[names.Length];
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
@@ -172,8 +159,7 @@ namespace GeometryGym.Ifc
                 if (result[i] == null)
                     throw new MissingMemberException(type.Name, n);
             }
-            lock (cache)
-                cache[type] = result;
+            cache[type] = result;
             return result;
         }
 
@@ -200,8 +186,8 @@ namespace GeometryGym.Ifc
             StepEnum e = value as StepEnum;
             if (t == typeof(string))
                 return value as string;
-            if (t == typeof(double) || t == typeof(float))
-                return value is double || value is int ? System.Convert.ChangeType(value, t, CultureInfo.InvariantCulture) : null;
+            if (t == typeof(double))
+                return value is double || value is int ? (object)System.Convert.ToDouble(value) : null;
             if (t == typeof(int))
                 return value is int ? value : value is double ? (object)(int)Math.Round((double)value) : null;
             if (t == typeof(bool))
@@ -245,7 +231,7 @@ namespace GeometryGym.Ifc
             return null;
         }
 
-        /// <summary>A value of the class named (IFCLABEL -> IfcLabel); one of no class keeps its name and raw value.</summary>
+        /// <summary>A value of the class named (IFCLABEL -> IfcLabel); one of no class keeps its raw value.</summary>
         IfcValue CreateValue(string name, object value)
         {
             FindTypes();
@@ -255,7 +241,7 @@ namespace GeometryGym.Ifc
             StepEnum e = value as StepEnum;
             if (e != null && (e.Name == "T" || e.Name == "F"))
                 value = e.Name == "T";
-            return new IfcOtherValue(name, value);
+            return new IfcOtherValue(value);
         }
         /// <summary>A value of the class through its one-parameter constructor that accepts the value.</summary>
         IfcValue CreateValue(Type type, object value)

@@ -86,16 +86,16 @@ namespace GeometryGym.Ifc
                 sb.Append('$');
             else if (value is string)
                 sb.Append(Text((string)value));
-            else if (value is double || value is float)
+            else if (value is double)
             {
-                double d = System.Convert.ToDouble(value, CultureInfo.InvariantCulture);
+                double d = (double)value;
                 sb.Append(double.IsNaN(d) || double.IsInfinity(d) ? "$" : Real(d));
             }
-            else if (value is int || value is long || value is short)
-                sb.Append(System.Convert.ToInt64(value, CultureInfo.InvariantCulture));
+            else if (value is int)
+                sb.Append((int)value);
             else if (value is bool)
                 sb.Append((bool)value ? ".T." : ".F.");
-            else if (value is Enum || value is StepEnum)
+            else if (value is Enum)
                 sb.Append('.').Append(value.ToString()).Append('.');
             else if (value is BaseClassIfc)
             {
@@ -116,7 +116,7 @@ namespace GeometryGym.Ifc
                     Write(sb, inner, inner == null ? null : inner.GetType(), false);
                 else
                 {
-                    string name = value is IfcOtherValue ? ((IfcOtherValue)value).StepName : value.GetType().Name.ToUpperInvariant();
+                    string name = value.GetType().Name.ToUpperInvariant();
                     if (Release == BaseClassIfc.ReleaseVersion.IFC2x3 && value is IfcDateTime)
                         name = "IFCLABEL";
                     sb.Append(name).Append('(');

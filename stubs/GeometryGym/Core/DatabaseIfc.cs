@@ -1,7 +1,6 @@
 // Replacement of the IFC toolkit: the database of IFC entities (registration, release, factory, units found on reading). Own code written from the callers in 003_vdIFC; see README.
 using System;
 using System.Collections.Generic;
-using System.Text;
 
 namespace GeometryGym.Ifc
 {
@@ -59,28 +58,12 @@ namespace GeometryGym.Ifc
             if (root != null)
             {
                 if (string.IsNullOrEmpty(root.GlobalId))
-                    root.GlobalId = NewGlobalId();
+                    root.GlobalId = VectorDraw.Serialize.Activator.EncodeGuid(Guid.NewGuid());
                 if (root.OwnerHistory == null)
                     root.OwnerHistory = Factory.OwnerHistory;
             }
             if (Project == null)
                 Project = obj as IfcProject;
-        }
-
-        const string IdChars = "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz_$";
-        /// <summary>A new 22-character IFC global id (128 bits in the IFC base-64 alphabet).</summary>
-        internal static string NewGlobalId()
-        {
-            byte[] b = Guid.NewGuid().ToByteArray();
-            StringBuilder sb = new StringBuilder(22);
-            sb.Append(IdChars[b[0] >> 6]).Append(IdChars[b[0] & 63]);
-            for (int i = 1; i < 16; i += 3)
-            {
-                int n = b[i] << 16 | b[i + 1] << 8 | b[i + 2];
-                for (int k = 18; k >= 0; k -= 6)
-                    sb.Append(IdChars[(n >> k) & 63]);
-            }
-            return sb.ToString();
         }
 
         /// <summary>After reading: the length scale and the angle unit from the project's units.</summary>

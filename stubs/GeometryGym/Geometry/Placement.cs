@@ -41,11 +41,11 @@ namespace GeometryGym.Ifc
         protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "DirectionRatios" }; }
     }
 
+    /// <summary>The magnitude is not kept.</summary>
     public partial class IfcVector : IfcRepresentationItem
     {
         public IfcDirection Orientation { get; set; }
-        public double Magnitude { get; set; }
-        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "Orientation", "Magnitude" }; }
+        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "Orientation", "" }; }
     }
 
     /// <summary>IFC4 only.</summary>

@@ -3,30 +3,25 @@ using System.Collections.Generic;
 
 namespace GeometryGym.Ifc
 {
-    public enum IfcProfileTypeEnum { CURVE, AREA }
-
-    public abstract partial class IfcProfileDef : BaseClassIfc
-    {
-        public IfcProfileTypeEnum ProfileType { get; set; } = IfcProfileTypeEnum.AREA;
-        public string ProfileName { get; set; }
-    }
+    /// <summary>Profile type and name are not kept: written AREA and $.</summary>
+    public abstract partial class IfcProfileDef : BaseClassIfc { }
 
     public partial class IfcArbitraryClosedProfileDef : IfcProfileDef
     {
         public IfcBoundedCurve OuterCurve { get; set; }
-        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "ProfileType", "ProfileName", "OuterCurve" }; }
+        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { ".AREA.", "", "OuterCurve" }; }
     }
 
     public partial class IfcArbitraryProfileDefWithVoids : IfcArbitraryClosedProfileDef
     {
         public List<IfcCurve> InnerCurves { get; set; } = new List<IfcCurve>();
-        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "ProfileType", "ProfileName", "OuterCurve", "InnerCurves" }; }
+        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { ".AREA.", "", "OuterCurve", "InnerCurves" }; }
     }
 
     public partial class IfcCompositeProfileDef : IfcProfileDef
     {
         public List<IfcProfileDef> Profiles { get; set; } = new List<IfcProfileDef>();
-        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "ProfileType", "ProfileName", "Profiles", "" }; }
+        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { ".AREA.", "", "Profiles", "" }; }
     }
 
     /// <summary>Optional dimensions are NaN when not given. Position is null when not given (IFC4).</summary>
@@ -34,7 +29,7 @@ namespace GeometryGym.Ifc
     {
         public IfcAxis2Placement2D Position { get; set; }
         /// <summary>The attributes of IfcParameterizedProfileDef, which every subtype extends.</summary>
-        protected static readonly string[] Inherited = { "ProfileType", "ProfileName", "Position" };
+        protected static readonly string[] Inherited = { ".AREA.", "", "Position" };
     }
 
     public partial class IfcRectangleProfileDef : IfcParameterizedProfileDef

@@ -31,11 +31,10 @@ namespace GeometryGym.Ifc
 
     public partial class IfcRepresentationContext : BaseClassIfc
     {
-        public string ContextIdentifier { get; set; }
         public string ContextType { get; set; }
-        /// <summary>Inverse of IfcRepresentation.ContextOfItems.</summary>
+        /// <summary>Inverse of IfcRepresentation.ContextOfItems (filled on reading).</summary>
         public List<IfcRepresentation> RepresentationsInContext { get; } = new List<IfcRepresentation>();
-        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "ContextIdentifier", "ContextType" }; }
+        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "", "ContextType" }; }
     }
 
     public partial class IfcGeometricRepresentationContext : IfcRepresentationContext
@@ -67,24 +66,13 @@ namespace GeometryGym.Ifc
             get { return mTrueNorth; }
             set { mTrueNorth = value; if (value != null && value.DirectionRatioZ == 0) value.mDim = 2; }
         }
-        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "ContextIdentifier", "ContextType", "CoordinateSpaceDimension", "Precision", "WorldCoordinateSystem", "TrueNorth" }; }
-    }
-
-    /// <summary>Read only, so that representations in a sub context find their context.</summary>
-    public partial class IfcGeometricRepresentationSubContext : IfcGeometricRepresentationContext
-    {
-        public IfcGeometricRepresentationContext ParentContext { get; set; }
-        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "ContextIdentifier", "ContextType", "*", "*", "*", "*", "ParentContext", "", "", "" }; }
+        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "", "ContextType", "CoordinateSpaceDimension", "Precision", "WorldCoordinateSystem", "TrueNorth" }; }
     }
 
     public abstract partial class IfcRepresentation : BaseClassIfc, IfcLayeredItem
     {
-        IfcRepresentationContext mContextOfItems;
-        public IfcRepresentationContext ContextOfItems
-        {
-            get { return mContextOfItems; }
-            set { mContextOfItems?.RepresentationsInContext.Remove(this); mContextOfItems = value; value?.RepresentationsInContext.Add(this); }
-        }
+        /// <summary>The context of the items (ContextOfItems).</summary>
+        internal IfcRepresentationContext mContextOfItems;
         public string RepresentationIdentifier { get; set; }
         public string RepresentationType { get; set; }
         public List<IfcRepresentationItem> Items { get; set; } = new List<IfcRepresentationItem>();
@@ -108,7 +96,7 @@ namespace GeometryGym.Ifc
             RepresentationIdentifier = "Body";
             List<string> kinds = items.Select(RepresentationKind).Distinct().ToList();
             RepresentationType = kinds.Count == 1 ? kinds[0] : "SolidModel";
-            ContextOfItems = db.mGeometricContext ?? new IfcGeometricRepresentationContext(db, 3, 1e-5);
+            mContextOfItems = db.mGeometricContext ?? new IfcGeometricRepresentationContext(db, 3, 1e-5);
             db.appendObject(this);
         }
         static string RepresentationKind(IfcRepresentationItem item)
@@ -124,15 +112,13 @@ namespace GeometryGym.Ifc
 
     public partial class IfcProductRepresentation : BaseClassIfc
     {
-        public string Name { get; set; }
-        public string Description { get; set; }
         public List<IfcRepresentation> Representations { get; set; } = new List<IfcRepresentation>();
         /// <summary>The items of type T of every representation.</summary>
         public List<T> Extract<T>() where T : IfcRepresentationItem
         {
             return Representations.SelectMany(r => r.Items).OfType<T>().ToList();
         }
-        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "Name", "Description", "Representations" }; }
+        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "", "", "Representations" }; }
         protected internal override void Initialize()
         {
             foreach (IfcRepresentation r in Representations)
@@ -150,8 +136,7 @@ namespace GeometryGym.Ifc
             representations[0].Database.appendObject(this);
         }
         /// <summary>Inverse of IfcProduct.Representation (filled by the product).</summary>
-        public List<IfcProduct> mShapeOfProduct = new List<IfcProduct>();
-        public List<IfcProduct> ShapeOfProduct { get { return mShapeOfProduct; } }
+        public List<IfcProduct> ShapeOfProduct { get; } = new List<IfcProduct>();
     }
 
     public partial class IfcRepresentationMap : BaseClassIfc
@@ -185,12 +170,10 @@ namespace GeometryGym.Ifc
     public partial class IfcPresentationLayerAssignment : BaseClassIfc
     {
         public string Name { get; set; }
-        public string Description { get; set; }
         public List<IfcLayeredItem> AssignedItems { get; set; } = new List<IfcLayeredItem>();
-        public string Identifier { get; set; }
         /// <summary>The colour of the layer's first surface style; empty when it has none.</summary>
         public virtual Color LayerColour { get { return Color.Empty; } }
-        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "Name", "Description", "AssignedItems", "Identifier" }; }
+        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "Name", "", "AssignedItems", "" }; }
         protected internal override void Initialize()
         {
             foreach (IfcLayeredItem item in AssignedItems)
@@ -212,9 +195,6 @@ namespace GeometryGym.Ifc
             Initialize();
             style.Database.appendObject(this);
         }
-        public bool? LayerOn { get; set; } = true;
-        public bool? LayerFrozen { get; set; } = false;
-        public bool? LayerBlocked { get; set; } = false;
         public List<IfcPresentationStyle> LayerStyles { get; set; } = new List<IfcPresentationStyle>();
         public override Color LayerColour
         {
@@ -224,7 +204,7 @@ namespace GeometryGym.Ifc
                 return shading == null ? Color.Empty : shading.SurfaceColour.Colour;
             }
         }
-        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "Name", "Description", "AssignedItems", "Identifier", "LayerOn", "LayerFrozen", "LayerBlocked", "LayerStyles" }; }
+        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "Name", "", "AssignedItems", "", ".T.", ".F.", ".F.", "LayerStyles" }; }
     }
 
     public partial class IfcBoundingBox : IfcRepresentationItem
@@ -236,11 +216,9 @@ namespace GeometryGym.Ifc
         protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "Corner", "XDim", "YDim", "ZDim" }; }
     }
 
-    public partial class IfcGeometricSet : IfcRepresentationItem
+    public partial class IfcGeometricCurveSet : IfcRepresentationItem
     {
         public List<IfcGeometricSetSelect> Elements { get; set; } = new List<IfcGeometricSetSelect>();
         protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "Elements" }; }
     }
-
-    public partial class IfcGeometricCurveSet : IfcGeometricSet { }
 }

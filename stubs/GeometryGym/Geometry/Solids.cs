@@ -18,9 +18,7 @@ namespace GeometryGym.Ifc
     }
     public enum IfcBooleanOperator { UNION, INTERSECTION, DIFFERENCE }
 
-    public abstract partial class IfcSolidModel : IfcBooleanOperand { }
-
-    public abstract partial class IfcSweptAreaSolid : IfcSolidModel
+    public abstract partial class IfcSweptAreaSolid : IfcBooleanOperand
     {
         public IfcProfileDef SweptArea { get; set; }
         public IfcAxis2Placement3D Position { get; set; }
@@ -49,7 +47,7 @@ namespace GeometryGym.Ifc
     }
 
     /// <summary>Optional values are NaN when not given.</summary>
-    public partial class IfcSweptDiskSolid : IfcSolidModel
+    public partial class IfcSweptDiskSolid : IfcBooleanOperand
     {
         public IfcCurve Directrix { get; set; }
         public double Radius { get; set; }
@@ -59,15 +57,11 @@ namespace GeometryGym.Ifc
         protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "Directrix", "Radius", "InnerRadius", "StartParam", "EndParam" }; }
     }
 
-    public abstract partial class IfcManifoldSolidBrep : IfcSolidModel
-    {
-        public IfcClosedShell Outer { get; set; }
-    }
-
-    public partial class IfcFacetedBrep : IfcManifoldSolidBrep
+    public partial class IfcFacetedBrep : IfcBooleanOperand
     {
         internal IfcFacetedBrep() { }
         public IfcFacetedBrep(IfcClosedShell outer) { Outer = outer; outer.Database.appendObject(this); }
+        public IfcClosedShell Outer { get; set; }
         protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "Outer" }; }
     }
 
@@ -207,7 +201,7 @@ namespace GeometryGym.Ifc
         protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "BaseSurface", "AgreementFlag", "Position", "PolygonalBoundary" }; }
     }
 
-    public partial class IfcCsgSolid : IfcSolidModel
+    public partial class IfcCsgSolid : IfcBooleanOperand
     {
         /// <summary>A boolean result or a CSG primitive.</summary>
         public IfcBooleanOperand TreeRootExpression { get; set; }

@@ -10,9 +10,6 @@ namespace GeometryGym.Ifc
     public interface IfcStyleAssignmentSelect { }
     /// <summary>Select of the elements of a surface style (shading or rendering, textures).</summary>
     public interface IfcSurfaceStyleElementSelect { }
-    public enum IfcSurfaceSide { POSITIVE, NEGATIVE, BOTH }
-    public enum IfcReflectanceMethodEnum { BLINN, FLAT, GLASS, MATT, METAL, MIRROR, PHONG, PLASTIC, STRAUSS, NOTDEFINED }
-    public enum IfcSurfaceTextureEnum { BUMP, OPACITY, REFLECTION, SELFILLUMINATION, SHININESS, SPECULAR, TEXTURE, TRANSPARENCYMAP, NOTDEFINED }
 
     public partial class IfcStyledItem : IfcRepresentationItem
     {
@@ -27,8 +24,7 @@ namespace GeometryGym.Ifc
             set { mItem = value; if (value != null) value.StyledByItem = this; }
         }
         public List<IfcStyleAssignmentSelect> Styles { get; set; } = new List<IfcStyleAssignmentSelect>();
-        public string Name { get; set; }
-        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "mItem", "Styles", "Name" }; }
+        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "mItem", "Styles", "" }; }
         protected internal override void Initialize() { Item = mItem; }
     }
 
@@ -40,26 +36,21 @@ namespace GeometryGym.Ifc
         protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "Styles" }; }
     }
 
-    public abstract partial class IfcPresentationStyle : BaseClassIfc, IfcStyleAssignmentSelect
-    {
-        public string Name { get; set; }
-    }
+    public abstract partial class IfcPresentationStyle : BaseClassIfc, IfcStyleAssignmentSelect { }
 
     public partial class IfcSurfaceStyle : IfcPresentationStyle
     {
         internal IfcSurfaceStyle() { }
         /// <summary>A style for both sides with the one element.</summary>
         public IfcSurfaceStyle(IfcSurfaceStyleElementSelect style) { Styles.Add(style); ((BaseClassIfc)style).Database.appendObject(this); }
-        public IfcSurfaceSide Side { get; set; } = IfcSurfaceSide.BOTH;
         public List<IfcSurfaceStyleElementSelect> Styles { get; set; } = new List<IfcSurfaceStyleElementSelect>();
-        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "Name", "Side", "Styles" }; }
+        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "", ".BOTH.", "Styles" }; }
     }
 
     public partial class IfcColourRgb : BaseClassIfc
     {
         internal IfcColourRgb() { }
         public IfcColourRgb(DatabaseIfc db, Color colour) { Red = colour.R / 255.0; Green = colour.G / 255.0; Blue = colour.B / 255.0; db.appendObject(this); }
-        public string Name { get; set; }
         /// <summary>0 to 1.</summary>
         public double Red { get; set; }
         public double Green { get; set; }
@@ -67,7 +58,7 @@ namespace GeometryGym.Ifc
         /// <summary>The opaque colour of the components.</summary>
         public Color Colour { get { return Color.FromArgb(Byte(Red), Byte(Green), Byte(Blue)); } }
         static int Byte(double v) { return double.IsNaN(v) ? 0 : (int)Math.Round(Math.Max(0, Math.Min(1, v)) * 255); }
-        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "Name", "Red", "Green", "Blue" }; }
+        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "", "Red", "Green", "Blue" }; }
     }
 
     /// <summary>Transparency is NaN when not given.</summary>
@@ -82,8 +73,8 @@ namespace GeometryGym.Ifc
     {
         internal IfcSurfaceStyleRendering() { }
         public IfcSurfaceStyleRendering(IfcColourRgb surfaceColour) { SurfaceColour = surfaceColour; surfaceColour.Database.appendObject(this); }
-        public IfcReflectanceMethodEnum ReflectanceMethod { get; set; } = IfcReflectanceMethodEnum.NOTDEFINED;
-        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "SurfaceColour", "Transparency", "", "", "", "", "", "", "ReflectanceMethod" }; }
+        /// <summary>The reflectance method is written NOTDEFINED.</summary>
+        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "SurfaceColour", "Transparency", "", "", "", "", "", "", ".NOTDEFINED." }; }
     }
 
     public partial class IfcSurfaceStyleWithTextures : BaseClassIfc, IfcSurfaceStyleElementSelect
@@ -100,13 +91,11 @@ namespace GeometryGym.Ifc
     {
         public bool RepeatS { get; set; } = true;
         public bool RepeatT { get; set; } = true;
-        /// <summary>IFC2X3 only (IFC4 has an optional mode instead).</summary>
-        public IfcSurfaceTextureEnum mTextureType = IfcSurfaceTextureEnum.TEXTURE;
         public IfcCartesianTransformationOperator2D TextureTransform { get; set; }
-        /// <summary>The attributes of IfcSurfaceTexture for the release, which every subtype extends.</summary>
+        /// <summary>The attributes of IfcSurfaceTexture for the release, which every subtype extends; the IFC2X3 texture type is written TEXTURE.</summary>
         protected static string[] Inherited(ReleaseVersion release)
         {
-            return release == ReleaseVersion.IFC2x3 ? new[] { "RepeatS", "RepeatT", "mTextureType", "TextureTransform" } : new[] { "RepeatS", "RepeatT", "", "TextureTransform", "" };
+            return release == ReleaseVersion.IFC2x3 ? new[] { "RepeatS", "RepeatT", ".TEXTURE.", "TextureTransform" } : new[] { "RepeatS", "RepeatT", "", "TextureTransform", "" };
         }
         /// <summary>A STEP binary ("0" and hex digits, the first digit telling the unused leading bits) as bytes.</summary>
         internal static byte[] FromBinary(string s)
@@ -153,19 +142,17 @@ namespace GeometryGym.Ifc
     /// <summary>IFC4 only. Indices are 1-based into the texture vertex list, one triple per triangle.</summary>
     public partial class IfcIndexedTriangleTextureMap : BaseClassIfc
     {
-        public List<IfcSurfaceTexture> Maps { get; set; } = new List<IfcSurfaceTexture>();
         public IfcTessellatedFaceSet MappedTo { get; set; }
         public IfcTextureVertexList TexCoords { get; set; }
         public Tuple<int, int, int>[] mTexCoordList = new Tuple<int, int, int>[0];
         List<List<int>> TexCoordIndexStep { set { mTexCoordList = value.Select(t => Tuple.Create(t[0], t[1], t[2])).ToArray(); } get { return mTexCoordList.Select(t => new List<int> { t.Item1, t.Item2, t.Item3 }).ToList(); } }
-        /// <summary>Maps, or when none were given the textures of the face set's style.</summary>
+        /// <summary>Maps: the textures of the face set's style (not kept on reading).</summary>
         List<IfcSurfaceTexture> MapsStep
         {
-            set { Maps = value; }
             get
             {
-                if (Maps.Count > 0 || MappedTo == null || MappedTo.StyledByItem == null)
-                    return Maps;
+                if (MappedTo == null || MappedTo.StyledByItem == null)
+                    return null;
                 return MappedTo.StyledByItem.Styles.SelectMany(s => s is IfcPresentationStyleAssignment ? ((IfcPresentationStyleAssignment)s).Styles : new List<IfcPresentationStyle> { (IfcPresentationStyle)s })
                     .OfType<IfcSurfaceStyle>().SelectMany(s => s.Styles).OfType<IfcSurfaceStyleWithTextures>().SelectMany(s => s.Textures).ToList();
             }

@@ -7,14 +7,13 @@ namespace GeometryGym.Ifc
     {
         internal IfcPerson() { }
         internal IfcPerson(DatabaseIfc db) : base(db) { }
-        public string Identification { get; set; }
         public string FamilyName { get; set; }
         public string GivenName { get; set; }
         /// <summary>Given and family names joined by a space.</summary>
         public string Name { get { return ((GivenName ?? "") + " " + (FamilyName ?? "")).Trim(); } }
         protected internal override string[] StepAttributes(ReleaseVersion release)
         {
-            return new[] { "Identification", "FamilyName", "GivenName", "", "", "", "", "" };
+            return new[] { "", "FamilyName", "GivenName", "", "", "", "", "" };
         }
     }
 
@@ -22,10 +21,8 @@ namespace GeometryGym.Ifc
     {
         internal IfcOrganization() { }
         internal IfcOrganization(DatabaseIfc db) : base(db) { }
-        public string Identification { get; set; }
         public string Name { get; set; }
-        public string Description { get; set; }
-        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "Identification", "Name", "Description", "", "" }; }
+        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "", "Name", "", "", "" }; }
     }
 
     public partial class IfcPersonAndOrganization : BaseClassIfc

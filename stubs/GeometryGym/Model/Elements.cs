@@ -9,14 +9,13 @@ namespace GeometryGym.Ifc
     {
         string mTag;
         internal readonly List<IfcRelVoidsElement> mHasOpenings = new List<IfcRelVoidsElement>();
-        internal readonly List<IfcRelFillsElement> mFillsVoids = new List<IfcRelFillsElement>();
         protected IfcElement() { }
         protected IfcElement(DatabaseIfc db) : base(db) { }
         /// <summary>Put under host (contained when host is spatial, else aggregated), with its placement and representation.</summary>
         protected IfcElement(IfcProduct host, IfcObjectPlacement placement, IfcProductRepresentation representation) : base(host.Database)
         {
             host.AddElement(this);
-            ObjectPlacement = placement;
+            Placement = placement;
             Representation = representation;
         }
         /// <summary>"" when not set.</summary>
@@ -27,8 +26,6 @@ namespace GeometryGym.Ifc
         }
         /// <summary>The openings voiding this element.</summary>
         public ReadOnlyCollection<IfcRelVoidsElement> HasOpenings { get { return mHasOpenings.AsReadOnly(); } }
-        /// <summary>The openings this element fills.</summary>
-        public ReadOnlyCollection<IfcRelFillsElement> FillsVoids { get { return mFillsVoids.AsReadOnly(); } }
         protected internal override string[] StepAttributes(ReleaseVersion release) { return Extend(base.StepAttributes(release), "mTag"); }
         /// <summary>The names followed by the IFC4 predefined type ($), or in IFC2X3 by ifc2x3 (none when null).</summary>
         internal static string[] Predefined(string[] names, ReleaseVersion release, string ifc2x3)
@@ -37,44 +34,42 @@ namespace GeometryGym.Ifc
         }
     }
 
-    public abstract partial class IfcBuildingElement : IfcElement
-    {
-        protected IfcBuildingElement() { }
-        protected IfcBuildingElement(IfcProduct host, IfcObjectPlacement placement, IfcProductRepresentation representation) : base(host, placement, representation) { }
-    }
-    public partial class IfcBeam : IfcBuildingElement { protected internal override string[] StepAttributes(ReleaseVersion r) { return Predefined(base.StepAttributes(r), r, null); } }
-    public partial class IfcColumn : IfcBuildingElement { protected internal override string[] StepAttributes(ReleaseVersion r) { return Predefined(base.StepAttributes(r), r, null); } }
-    public partial class IfcCurtainWall : IfcBuildingElement { protected internal override string[] StepAttributes(ReleaseVersion r) { return Predefined(base.StepAttributes(r), r, null); } }
-    public partial class IfcMember : IfcBuildingElement { protected internal override string[] StepAttributes(ReleaseVersion r) { return Predefined(base.StepAttributes(r), r, null); } }
-    public partial class IfcPlate : IfcBuildingElement { protected internal override string[] StepAttributes(ReleaseVersion r) { return Predefined(base.StepAttributes(r), r, null); } }
-    public partial class IfcRampFlight : IfcBuildingElement { protected internal override string[] StepAttributes(ReleaseVersion r) { return Predefined(base.StepAttributes(r), r, null); } }
-    public partial class IfcWall : IfcBuildingElement { protected internal override string[] StepAttributes(ReleaseVersion r) { return Predefined(base.StepAttributes(r), r, null); } }
-    public partial class IfcCovering : IfcBuildingElement { protected internal override string[] StepAttributes(ReleaseVersion r) { return Predefined(base.StepAttributes(r), r, ""); } }
-    public partial class IfcRailing : IfcBuildingElement { protected internal override string[] StepAttributes(ReleaseVersion r) { return Predefined(base.StepAttributes(r), r, ""); } }
-    public partial class IfcSlab : IfcBuildingElement { protected internal override string[] StepAttributes(ReleaseVersion r) { return Predefined(base.StepAttributes(r), r, ""); } }
-    public partial class IfcFooting : IfcBuildingElement { protected internal override string[] StepAttributes(ReleaseVersion r) { return Predefined(base.StepAttributes(r), r, ".NOTDEFINED."); } }
-    public partial class IfcRamp : IfcBuildingElement { protected internal override string[] StepAttributes(ReleaseVersion r) { return Predefined(base.StepAttributes(r), r, ".NOTDEFINED."); } }
-    public partial class IfcRoof : IfcBuildingElement { protected internal override string[] StepAttributes(ReleaseVersion r) { return Predefined(base.StepAttributes(r), r, ".NOTDEFINED."); } }
-    public partial class IfcStair : IfcBuildingElement { protected internal override string[] StepAttributes(ReleaseVersion r) { return Predefined(base.StepAttributes(r), r, ".NOTDEFINED."); } }
+    public partial class IfcBeam : IfcElement { protected internal override string[] StepAttributes(ReleaseVersion r) { return Predefined(base.StepAttributes(r), r, null); } }
+    public partial class IfcColumn : IfcElement { protected internal override string[] StepAttributes(ReleaseVersion r) { return Predefined(base.StepAttributes(r), r, null); } }
+    public partial class IfcCurtainWall : IfcElement { protected internal override string[] StepAttributes(ReleaseVersion r) { return Predefined(base.StepAttributes(r), r, null); } }
+    public partial class IfcMember : IfcElement { protected internal override string[] StepAttributes(ReleaseVersion r) { return Predefined(base.StepAttributes(r), r, null); } }
+    public partial class IfcPlate : IfcElement { protected internal override string[] StepAttributes(ReleaseVersion r) { return Predefined(base.StepAttributes(r), r, null); } }
+    public partial class IfcRampFlight : IfcElement { protected internal override string[] StepAttributes(ReleaseVersion r) { return Predefined(base.StepAttributes(r), r, null); } }
+    public partial class IfcWall : IfcElement { protected internal override string[] StepAttributes(ReleaseVersion r) { return Predefined(base.StepAttributes(r), r, null); } }
+    public partial class IfcCovering : IfcElement { protected internal override string[] StepAttributes(ReleaseVersion r) { return Predefined(base.StepAttributes(r), r, ""); } }
+    public partial class IfcRailing : IfcElement { protected internal override string[] StepAttributes(ReleaseVersion r) { return Predefined(base.StepAttributes(r), r, ""); } }
+    public partial class IfcSlab : IfcElement { protected internal override string[] StepAttributes(ReleaseVersion r) { return Predefined(base.StepAttributes(r), r, ""); } }
+    public partial class IfcFooting : IfcElement { protected internal override string[] StepAttributes(ReleaseVersion r) { return Predefined(base.StepAttributes(r), r, ".NOTDEFINED."); } }
+    public partial class IfcRamp : IfcElement { protected internal override string[] StepAttributes(ReleaseVersion r) { return Predefined(base.StepAttributes(r), r, ".NOTDEFINED."); } }
+    public partial class IfcRoof : IfcElement { protected internal override string[] StepAttributes(ReleaseVersion r) { return Predefined(base.StepAttributes(r), r, ".NOTDEFINED."); } }
+    public partial class IfcStair : IfcElement { protected internal override string[] StepAttributes(ReleaseVersion r) { return Predefined(base.StepAttributes(r), r, ".NOTDEFINED."); } }
     /// <summary>Predefined type and construction type.</summary>
-    public partial class IfcPile : IfcBuildingElement
+    public partial class IfcPile : IfcElement
     {
         protected internal override string[] StepAttributes(ReleaseVersion r) { return Extend(Predefined(base.StepAttributes(r), r, ".NOTDEFINED."), ""); }
     }
     /// <summary>Numbers of risers and treads, riser height, tread length (not kept), then the IFC4 predefined type.</summary>
-    public partial class IfcStairFlight : IfcBuildingElement
+    public partial class IfcStairFlight : IfcElement
     {
         protected internal override string[] StepAttributes(ReleaseVersion r) { return Predefined(Extend(base.StepAttributes(r), "", "", "", ""), r, null); }
     }
     /// <summary>Composition type (IFC2X3) or predefined type (IFC4), not kept.</summary>
-    public partial class IfcBuildingElementProxy : IfcBuildingElement
+    public partial class IfcBuildingElementProxy : IfcElement
     {
         internal IfcBuildingElementProxy() { }
         public IfcBuildingElementProxy(IfcProduct host, IfcObjectPlacement placement, IfcProductRepresentation representation) : base(host, placement, representation) { }
         protected internal override string[] StepAttributes(ReleaseVersion r) { return Predefined(base.StepAttributes(r), r, ""); }
     }
-    /// <summary>Overall height and width (NaN when not set), then IFC4's predefined type, operation type and user-defined operation type.</summary>
-    public partial class IfcDoor : IfcBuildingElement
+    /// <summary>
+    /// Overall height and width (NaN when not set; the plug-in carries a product's own primitive properties over by reflection),
+    /// then IFC4's predefined type, operation type and user-defined operation type.
+    /// </summary>
+    public partial class IfcDoor : IfcElement
     {
         public double OverallHeight { get; set; } = double.NaN;
         public double OverallWidth { get; set; } = double.NaN;
@@ -85,7 +80,7 @@ namespace GeometryGym.Ifc
         }
     }
     /// <summary>Overall height and width (NaN when not set), then IFC4's predefined type, partitioning type and user-defined partitioning type.</summary>
-    public partial class IfcWindow : IfcBuildingElement
+    public partial class IfcWindow : IfcElement
     {
         public double OverallHeight { get; set; } = double.NaN;
         public double OverallWidth { get; set; } = double.NaN;
@@ -137,22 +132,14 @@ namespace GeometryGym.Ifc
         protected internal override string[] StepAttributes(ReleaseVersion release) { return Extend(base.StepAttributes(release), ""); }
     }
 
-    public abstract partial class IfcFeatureElementSubtraction : IfcElement
-    {
-        protected IfcFeatureElementSubtraction() { }
-        protected IfcFeatureElementSubtraction(DatabaseIfc db) : base(db) { }
-        /// <summary>The relation to the element this voids.</summary>
-        public IfcRelVoidsElement VoidsElements { get; internal set; }
-    }
-
-    public partial class IfcOpeningElement : IfcFeatureElementSubtraction
+    public partial class IfcOpeningElement : IfcElement
     {
         internal readonly List<IfcRelFillsElement> mHasFillings = new List<IfcRelFillsElement>();
         internal IfcOpeningElement() { }
         /// <summary>An opening voiding host.</summary>
         public IfcOpeningElement(IfcElement host, IfcObjectPlacement placement, IfcProductRepresentation representation) : base(host.Database)
         {
-            ObjectPlacement = placement;
+            Placement = placement;
             Representation = representation;
             new IfcRelVoidsElement(host, this);
         }

@@ -24,8 +24,6 @@ namespace GeometryGym.Ifc
         protected IfcObjectDefinition(DatabaseIfc db) : base(db) { }
         /// <summary>The aggregations whose whole this is.</summary>
         public ReadOnlyCollection<IfcRelAggregates> IsDecomposedBy { get { return mIsDecomposedBy.AsReadOnly(); } }
-        /// <summary>The aggregation this is a part of, or null.</summary>
-        public IfcRelAggregates Decomposes { get; internal set; }
 
         /// <summary>Makes the object a part of this one, in this one's first aggregation (created when there is none).</summary>
         internal void AddAggregated(IfcObjectDefinition part)
@@ -33,10 +31,7 @@ namespace GeometryGym.Ifc
             if (mIsDecomposedBy.Count == 0)
                 new IfcRelAggregates(this, part);
             else
-            {
                 mIsDecomposedBy[0].RelatedObjects.Add(part);
-                part.Decomposes = mIsDecomposedBy[0];
-            }
         }
 
         /// <summary>The objects directly under this one: its parts, and for a spatial element what it contains.</summary>
@@ -91,7 +86,6 @@ namespace GeometryGym.Ifc
         internal readonly List<IfcRelDeclares> mDeclares = new List<IfcRelDeclares>();
         protected IfcContext() { }
         protected IfcContext(DatabaseIfc db) : base(db) { }
-        public string ObjectType { get; set; }
         public string LongName { get; set; }
         public string Phase { get; set; }
         public List<IfcRepresentationContext> RepresentationContexts { get; private set; } = new List<IfcRepresentationContext>();
@@ -101,7 +95,7 @@ namespace GeometryGym.Ifc
         public ReadOnlyCollection<IfcRelDeclares> Declares { get { return mDeclares.AsReadOnly(); } }
         protected internal override string[] StepAttributes(ReleaseVersion release)
         {
-            return Extend(base.StepAttributes(release), "ObjectType", "LongName", "Phase", "RepresentationContexts", "UnitsInContext");
+            return Extend(base.StepAttributes(release), "", "LongName", "Phase", "RepresentationContexts", "UnitsInContext");
         }
     }
 
@@ -112,31 +106,20 @@ namespace GeometryGym.Ifc
         public IfcProject(DatabaseIfc db, string name) : base(db) { Name = name; }
     }
 
-    public partial class IfcTypeObject : IfcObjectDefinition
-    {
-        internal IfcTypeObject() { }
-        protected internal override string[] StepAttributes(ReleaseVersion release) { return Extend(base.StepAttributes(release), "", ""); }
-    }
-
     /// <summary>A type of product, whose representation maps its occurrences share (also what a type object of no own class is read as).</summary>
-    public partial class IfcTypeProduct : IfcTypeObject
+    public partial class IfcTypeProduct : IfcObjectDefinition
     {
         internal IfcTypeProduct() { }
         public List<IfcRepresentationMap> RepresentationMaps { get; private set; } = new List<IfcRepresentationMap>();
-        protected internal override string[] StepAttributes(ReleaseVersion release) { return Extend(base.StepAttributes(release), "RepresentationMaps", ""); }
+        /// <summary>The type object's applicable occurrence and property sets (not kept), then the maps and the tag (not kept).</summary>
+        protected internal override string[] StepAttributes(ReleaseVersion release) { return Extend(base.StepAttributes(release), "", "", "RepresentationMaps", ""); }
     }
 
     public abstract partial class IfcProduct : IfcObject
     {
         protected IfcProduct() { }
         protected IfcProduct(DatabaseIfc db) : base(db) { }
-        public IfcObjectPlacement ObjectPlacement { get; set; }
-        /// <summary>Same as ObjectPlacement.</summary>
-        public IfcObjectPlacement Placement
-        {
-            get { return ObjectPlacement; }
-            set { ObjectPlacement = value; }
-        }
+        public IfcObjectPlacement Placement { get; set; }
         public IfcProductRepresentation Representation { get; set; }
 
         /// <summary>
@@ -158,8 +141,8 @@ namespace GeometryGym.Ifc
         {
             IfcProductDefinitionShape shape = Representation as IfcProductDefinitionShape;
             if (shape != null)
-                shape.mShapeOfProduct.Add(this);
+                shape.ShapeOfProduct.Add(this);
         }
-        protected internal override string[] StepAttributes(ReleaseVersion release) { return Extend(base.StepAttributes(release), "ObjectPlacement", "Representation"); }
+        protected internal override string[] StepAttributes(ReleaseVersion release) { return Extend(base.StepAttributes(release), "Placement", "Representation"); }
     }
 }

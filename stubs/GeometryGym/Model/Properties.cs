@@ -42,8 +42,7 @@ namespace GeometryGym.Ifc
         protected IfcProperty() { }
         protected IfcProperty(DatabaseIfc db, string name) : base(db) { Name = name; }
         public string Name { get; set; }
-        public string Description { get; set; }
-        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "Name", "Description" }; }
+        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "Name", "" }; }
     }
 
     public partial class IfcPropertySingleValue : IfcProperty
@@ -51,8 +50,7 @@ namespace GeometryGym.Ifc
         internal IfcPropertySingleValue() { }
         public IfcPropertySingleValue(DatabaseIfc db, string name, IfcValue value) : base(db, name) { NominalValue = value; }
         public IfcValue NominalValue { get; set; }
-        public IfcUnit Unit { get; set; }
-        protected internal override string[] StepAttributes(ReleaseVersion release) { return Extend(base.StepAttributes(release), "NominalValue", "Unit"); }
+        protected internal override string[] StepAttributes(ReleaseVersion release) { return Extend(base.StepAttributes(release), "NominalValue", ""); }
     }
 
     /// <summary>A property holding a list of values (its STEP attribute ListValues).</summary>
@@ -60,34 +58,30 @@ namespace GeometryGym.Ifc
     {
         internal IfcPropertyListValue() { }
         public List<IfcValue> NominalValue { get; private set; } = new List<IfcValue>();
-        public IfcUnit Unit { get; set; }
-        protected internal override string[] StepAttributes(ReleaseVersion release) { return Extend(base.StepAttributes(release), "NominalValue", "Unit"); }
+        protected internal override string[] StepAttributes(ReleaseVersion release) { return Extend(base.StepAttributes(release), "NominalValue", ""); }
     }
 
     public partial class IfcElementQuantity : IfcPropertySetDefinition
     {
         internal IfcElementQuantity() { }
-        public string MethodOfMeasurement { get; set; }
         public List<IfcPhysicalQuantity> Quantities { get; private set; } = new List<IfcPhysicalQuantity>();
-        protected internal override string[] StepAttributes(ReleaseVersion release) { return Extend(base.StepAttributes(release), "MethodOfMeasurement", "Quantities"); }
+        protected internal override string[] StepAttributes(ReleaseVersion release) { return Extend(base.StepAttributes(release), "", "Quantities"); }
     }
 
     public abstract partial class IfcPhysicalQuantity : BaseClassIfc
     {
         protected IfcPhysicalQuantity() { }
         public string Name { get; set; }
-        public string Description { get; set; }
-        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "Name", "Description" }; }
+        protected internal override string[] StepAttributes(ReleaseVersion release) { return new[] { "Name", "" }; }
     }
 
-    /// <summary>A quantity with one value: unit, value, and in IFC4 a formula (not kept).</summary>
+    /// <summary>A quantity with one value: unit (not kept), value, and in IFC4 a formula (not kept).</summary>
     public abstract partial class IfcPhysicalSimpleQuantity : IfcPhysicalQuantity
     {
-        public IfcNamedUnit Unit { get; set; }
-        /// <summary>The names followed by the value member and, in IFC4, the formula.</summary>
+        /// <summary>The names followed by the unit, the value member and, in IFC4, the formula.</summary>
         internal string[] WithValue(ReleaseVersion release, string value)
         {
-            string[] names = Extend(base.StepAttributes(release), "Unit", value);
+            string[] names = Extend(base.StepAttributes(release), "", value);
             return release == ReleaseVersion.IFC2x3 ? names : Extend(names, "");
         }
     }

@@ -1,15 +1,9 @@
-// Replacement of the IFC toolkit: relations (aggregation, containment, voids, fills, property and type definitions, declarations); each fills the inverse lists of what it relates. Own code written from the callers in 003_vdIFC; see README.
+// Replacement of the IFC toolkit: relations (aggregation, containment, voids, fills, property definitions, declarations); each fills the inverse lists of what it relates. Own code written from the callers in 003_vdIFC; see README.
 using System.Collections.Generic;
 
 namespace GeometryGym.Ifc
 {
-    public abstract partial class IfcRelationship : IfcRoot
-    {
-        protected IfcRelationship() { }
-        protected IfcRelationship(DatabaseIfc db) : base(db) { }
-    }
-
-    public partial class IfcRelAggregates : IfcRelationship
+    public partial class IfcRelAggregates : IfcRoot
     {
         internal IfcRelAggregates() { }
         internal IfcRelAggregates(IfcObjectDefinition relating, IfcObjectDefinition related) : this(relating.Database, null, null, relating, related) { }
@@ -27,13 +21,11 @@ namespace GeometryGym.Ifc
         {
             if (RelatingObject != null)
                 RelatingObject.mIsDecomposedBy.Add(this);
-            foreach (IfcObjectDefinition o in RelatedObjects)
-                o.Decomposes = this;
         }
         protected internal override string[] StepAttributes(ReleaseVersion release) { return Extend(base.StepAttributes(release), "RelatingObject", "RelatedObjects"); }
     }
 
-    public partial class IfcRelContainedInSpatialStructure : IfcRelationship
+    public partial class IfcRelContainedInSpatialStructure : IfcRoot
     {
         internal IfcRelContainedInSpatialStructure() { }
         internal IfcRelContainedInSpatialStructure(IfcSpatialStructureElement structure, IfcProduct element) : base(structure.Database)
@@ -52,23 +44,21 @@ namespace GeometryGym.Ifc
         protected internal override string[] StepAttributes(ReleaseVersion release) { return Extend(base.StepAttributes(release), "RelatedElements", "RelatingStructure"); }
     }
 
-    public partial class IfcRelVoidsElement : IfcRelationship
+    public partial class IfcRelVoidsElement : IfcRoot
     {
         internal IfcRelVoidsElement() { }
-        internal IfcRelVoidsElement(IfcElement host, IfcFeatureElementSubtraction opening) : base(host.Database)
+        internal IfcRelVoidsElement(IfcElement host, IfcOpeningElement opening) : base(host.Database)
         {
             RelatingBuildingElement = host;
             RelatedOpeningElement = opening;
             Initialize();
         }
         public IfcElement RelatingBuildingElement { get; set; }
-        public IfcFeatureElementSubtraction RelatedOpeningElement { get; set; }
+        public IfcOpeningElement RelatedOpeningElement { get; set; }
         protected internal override void Initialize()
         {
             if (RelatingBuildingElement != null)
                 RelatingBuildingElement.mHasOpenings.Add(this);
-            if (RelatedOpeningElement != null)
-                RelatedOpeningElement.VoidsElements = this;
         }
         protected internal override string[] StepAttributes(ReleaseVersion release)
         {
@@ -77,14 +67,13 @@ namespace GeometryGym.Ifc
     }
 
     /// <summary>An element filling an opening. Created, it links the element only; the caller adds it to the opening's fillings.</summary>
-    public partial class IfcRelFillsElement : IfcRelationship
+    public partial class IfcRelFillsElement : IfcRoot
     {
         internal IfcRelFillsElement() { }
         public IfcRelFillsElement(IfcOpeningElement opening, IfcElement element) : base(opening.Database)
         {
             RelatingOpeningElement = opening;
             RelatedBuildingElement = element;
-            element.mFillsVoids.Add(this);
         }
         public IfcOpeningElement RelatingOpeningElement { get; set; }
         public IfcElement RelatedBuildingElement { get; set; }
@@ -92,8 +81,6 @@ namespace GeometryGym.Ifc
         {
             if (RelatingOpeningElement != null)
                 RelatingOpeningElement.mHasFillings.Add(this);
-            if (RelatedBuildingElement != null)
-                RelatedBuildingElement.mFillsVoids.Add(this);
         }
         protected internal override string[] StepAttributes(ReleaseVersion release)
         {
@@ -101,7 +88,7 @@ namespace GeometryGym.Ifc
         }
     }
 
-    public partial class IfcRelDefinesByProperties : IfcRelationship
+    public partial class IfcRelDefinesByProperties : IfcRoot
     {
         internal IfcRelDefinesByProperties() { }
         public IfcRelDefinesByProperties(IfcObjectDefinition related, IfcPropertySetDefinition definition) : base(related.Database)
@@ -123,16 +110,8 @@ namespace GeometryGym.Ifc
         }
     }
 
-    public partial class IfcRelDefinesByType : IfcRelationship
-    {
-        internal IfcRelDefinesByType() { }
-        public List<IfcObject> RelatedObjects { get; private set; } = new List<IfcObject>();
-        public IfcTypeObject RelatingType { get; set; }
-        protected internal override string[] StepAttributes(ReleaseVersion release) { return Extend(base.StepAttributes(release), "RelatedObjects", "RelatingType"); }
-    }
-
     /// <summary>IFC4: the definitions (types...) declared in a context.</summary>
-    public partial class IfcRelDeclares : IfcRelationship
+    public partial class IfcRelDeclares : IfcRoot
     {
         internal IfcRelDeclares() { }
         public IfcContext RelatingContext { get; set; }

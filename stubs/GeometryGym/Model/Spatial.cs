@@ -35,6 +35,7 @@ namespace GeometryGym.Ifc
         }
     }
 
+    /// <summary>The elevations here and below are carried over by the plug-in's reflection on a product's own primitive properties.</summary>
     public partial class IfcSite : IfcSpatialStructureElement
     {
         internal IfcSite() { }

@@ -18,11 +18,10 @@ namespace GeometryGym.Ifc
         public object Value { get; private set; }
     }
 
-    /// <summary>A typed value read whose type has no class: keeps its STEP name and value so it is written back alike.</summary>
+    /// <summary>A typed value read whose type has no class: keeps its value (read only).</summary>
     internal sealed partial class IfcOtherValue : IfcValueBase
     {
-        internal IfcOtherValue(string stepName, object value) : base(value) { StepName = stepName; }
-        internal string StepName { get; private set; }
+        internal IfcOtherValue(object value) : base(value) { }
     }
 
     public partial class IfcLabel : IfcValueBase { public IfcLabel(string value) : base(value) { } }

@@ -10,7 +10,7 @@ namespace VectorDraw.Geometry
     /// its transform after the current one, and A * B is the transform that applies A first, then
     /// B (in column-vector algebra B·A).
     /// </summary>
-    public partial class Matrix : ICloneable
+    public partial class Matrix
     {
         /// <summary>Row-major: element (row r, column c) is m[4 * r + c].</summary>
         readonly double[] m = new double[16];

@@ -30,7 +30,7 @@ namespace VectorDraw.Geometry
     public partial class OsnapPoints : vdArray<OsnapPoint>
     {
         /// <summary>The view that asks for the snaps.</summary>
-        public object RenderingObject { get; set; }
+        public object RenderingObject { get; }
     }
 
     /// <summary>The section clips a render applies.</summary>

@@ -6,7 +6,7 @@ using VectorDraw.Generics;
 namespace VectorDraw.Geometry
 {
     /// <summary>An ordered list of points (a polyline's vertices).</summary>
-    public partial class gPoints : vdArray<gPoint>, ICloneable
+    public partial class gPoints : vdArray<gPoint>
     {
         public gPoints()
         {
@@ -175,9 +175,6 @@ namespace VectorDraw.Geometry
         /// <summary>tan(sweep / 4) of the arc to the next vertex; positive is counter-clockwise, 0 a straight segment.</summary>
         public double Bulge;
 
-        public Vertex()
-        {
-        }
         public Vertex(gPoint p) : base(p)
         {
             Vertex v = p as Vertex;
@@ -267,9 +264,6 @@ namespace VectorDraw.Geometry
 
     public partial class ByteArray : vdArray<byte>
     {
-        public ByteArray()
-        {
-        }
         public ByteArray(IEnumerable<byte> items) : base(items)
         {
         }

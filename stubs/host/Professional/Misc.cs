@@ -8,15 +8,11 @@ namespace VectorDraw.Professional.Constants
     public enum VdConstHorJust
     {
         Left,
-        Center,
-        Right,
         Middle,
     }
     public enum VdConstVerJust
     {
         Baseline,
-        Bottom,
-        Center,
         Top,
     }
     public enum VdConstSplineFlag
@@ -32,9 +28,6 @@ namespace VectorDraw.Professional.Exceptions
     /// <summary>Thrown for a table entry name the tables do not accept.</summary>
     public partial class InvalidTableNameException : Exception
     {
-        public InvalidTableNameException(string name) : base("Invalid table name: " + name)
-        {
-        }
         /// <summary>False for an empty name or one holding any of &lt;&gt;/\":;?*|,=`.</summary>
         public static bool IsTableNameValid(string name)
         {
@@ -70,15 +63,11 @@ namespace VectorDraw.Professional.Utilities
     /// <summary>Counts the steps of a long operation (no window).</summary>
     public partial class ProgressMeter
     {
-        public string Caption { get; private set; } = "";
-        public int Total { get; private set; }
         public int Current { get; private set; }
         public bool IsStarted { get; private set; }
 
         public void start(string caption, int total)
         {
-            Caption = caption ?? "";
-            Total = total;
             Current = 0;
             IsStarted = true;
         }
@@ -98,7 +87,6 @@ namespace VectorDraw.Professional.UndoRedo
 {
     public interface IUpdate
     {
-        void Update();
     }
 
     /// <summary>Undo history (plain: it records nothing), with the stack of enabled states.</summary>

@@ -44,20 +44,13 @@ namespace VectorDraw.Professional.vdCollections
         void OnAddToSameSelection(vdSelection selset);
     }
 
-    /// <summary>The copies made in one copy operation, by source object.</summary>
+    /// <summary>The copies made in one copy operation (plain: the stand-in runs no copy operation).</summary>
     public partial class ResolveReferenceObjects
     {
-        readonly Dictionary<object, object> mCopies = new Dictionary<object, object>();
-
-        public void SetCopy(object source, object copy)
-        {
-            mCopies[source] = copy;
-        }
-        /// <summary>The copy made of source, or source itself when it was not copied.</summary>
+        /// <summary>The copy made of source: source itself, as nothing is copied here.</summary>
         public object AddReference(object source)
         {
-            object copy;
-            return source != null && mCopies.TryGetValue(source, out copy) ? copy : source;
+            return source;
         }
     }
 
@@ -169,7 +162,7 @@ namespace VectorDraw.Professional.vdCollections
     }
 
     /// <summary>A list of figures.</summary>
-    public partial class vdEntities : vdItemCollection<vdFigure>, IvdObjectCollection, IvdObjectCollectionAddItem
+    public partial class vdEntities : vdItemCollection<vdFigure>
     {
         readonly Box mBounds = new Box();
 
@@ -257,46 +250,6 @@ namespace VectorDraw.Professional.vdCollections
         {
             return items;
         }
-
-        bool IvdObjectCollection.RemoveItem(object item)
-        {
-            return RemoveItem(item as vdFigure);
-        }
-        bool IvdObjectCollection.FindItem(object item)
-        {
-            return mItems.Contains(item as vdFigure);
-        }
-        object IvdObjectCollection.Item(int Index)
-        {
-            return mItems[Index];
-        }
-        int IvdObjectCollection.GetObjectRealPosition(object item)
-        {
-            return mItems.IndexOf(item as vdFigure);
-        }
-        void IvdObjectCollection.InsertAt(int Index, object item)
-        {
-            vdFigure f = item as vdFigure;
-            if (f == null)
-                return;
-            AddItem(f);
-            mItems.Remove(f);
-            mItems.Insert(Index, f);
-        }
-        void IvdObjectCollection.RemoveAt(int Index)
-        {
-            RemoveItem(mItems[Index]);
-        }
-        void IvdObjectCollection.MakeIndexDictionary()
-        {
-        }
-        void IvdObjectCollection.ClearIndexDictionary()
-        {
-        }
-        void IvdObjectCollectionAddItem.AddItem(object value)
-        {
-            AddItem(value as vdFigure);
-        }
     }
 
     /// <summary>A set of picked figures.</summary>
@@ -317,8 +270,8 @@ namespace VectorDraw.Professional.vdCollections
 
     public interface IvdXProperty
     {
-        string Name { get; set; }
-        object PropValue { get; set; }
+        string Name { get; }
+        object PropValue { get; }
     }
 
     /// <summary>A named value attached to an object.</summary>
@@ -415,7 +368,7 @@ namespace VectorDraw.Professional.vdCollections
     }
 
     /// <summary>A list of strings.</summary>
-    public partial class StringArray : vdArray<string>, ICloneable
+    public partial class StringArray : vdArray<string>
     {
         public StringArray()
         {
@@ -433,7 +386,7 @@ namespace VectorDraw.Professional.vdCollections
     /// Collects the table entries (layers, blocks, text styles, ...) that figures use. With a
     /// search object, IsObjectFound tells that one of them is that object.
     /// </summary>
-    public partial class vdTableDependeciesArgs : IDisposable
+    public partial class vdTableDependeciesArgs
     {
         [Flags]
         public enum TableTypes
@@ -446,9 +399,7 @@ namespace VectorDraw.Professional.vdCollections
         public vdTableDependeciesArgs(object searchObject, TableTypes types)
         {
             mSearch = searchObject;
-            Types = types;
         }
-        public TableTypes Types { get; private set; }
         public bool IsObjectFound { get; private set; }
         public vdArray<vdLayer> Layers { get; } = new vdArray<vdLayer>();
         public vdArray<vdBlock> Blocks { get; } = new vdArray<vdBlock>();
@@ -575,10 +526,6 @@ namespace VectorDraw.Professional.vdCollections
     {
         readonly List<vdProxyClass> mItems = new List<vdProxyClass>();
 
-        public int Count
-        {
-            get { return mItems.Count; }
-        }
         public vdProxyClass FindName(string name)
         {
             return mItems.Find(c => c.CommonName == name);

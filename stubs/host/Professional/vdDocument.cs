@@ -69,7 +69,6 @@ namespace VectorDraw.Professional.vdObjects
     public partial class vdDocument : vdObject
     {
         ulong mLastHandle;
-        vdLayer mActiveLayer;
 
         public vdDocument()
         {
@@ -86,7 +85,6 @@ namespace VectorDraw.Professional.vdObjects
             Blocks = Own(new vdBlocks());
             Model = Own(new vdLayout());
             FileProperties = new vdFileProperties();
-            mActiveLayer = null;
             Register();
         }
         T Own<T>(T part) where T : vdBaseObject
@@ -113,13 +111,9 @@ namespace VectorDraw.Professional.vdObjects
         public ProgressMeter MeterProgress { get; } = new ProgressMeter();
         public vdUndoHistory UndoHistory { get; } = new vdUndoHistory();
         public vdLinearUnits lunits { get; } = new vdLinearUnits();
-        /// <summary>The file last saved or opened.</summary>
-        public string FileName { get; private set; } = "";
-
         public vdLayer ActiveLayer
         {
-            get { return mActiveLayer ?? Layers.Standard; }
-            set { mActiveLayer = value; }
+            get { return Layers.Standard; }
         }
         public vdColor ActivePenColor { get; set; } = new vdColor(vdColor.ColorType.VdByLayer);
         /// <summary>The render of the document's view (it draws no pixels).</summary>
@@ -194,7 +188,7 @@ namespace VectorDraw.Professional.vdObjects
         XDocument ToXml()
         {
             XElement root = new XElement("vdxml", new XAttribute("version", 1));
-            Serialize(new Serializer(this, root));
+            Serialize(new Serializer(root));
             return new XDocument(root);
         }
         /// <summary>Writes the drawing (compressed with gzip when compress) to a new stream at position 0; null on failure.</summary>
@@ -224,7 +218,6 @@ namespace VectorDraw.Professional.vdObjects
             try
             {
                 ToXml().Save(filename);
-                FileName = filename;
                 return true;
             }
             catch (Exception)
@@ -239,7 +232,6 @@ namespace VectorDraw.Professional.vdObjects
             {
                 using (FileStream fs = File.OpenRead(filename))
                     LoadFromStream(fs);
-                FileName = filename;
                 return true;
             }
             catch (Exception)

@@ -939,8 +939,8 @@ namespace VectorDraw.Professional.vdFigures
         gPoints Corners()
         {
             double w = TextString.Length * 0.7 * Height, h = Height;
-            double x = InsertionPoint.x - (HorJustify == VdConstHorJust.Left ? 0.0 : HorJustify == VdConstHorJust.Right ? w : w * 0.5);
-            double y = InsertionPoint.y - (VerJustify == VdConstVerJust.Top ? h : VerJustify == VdConstVerJust.Center ? h * 0.5 : 0.0);
+            double x = InsertionPoint.x - (HorJustify == VdConstHorJust.Left ? 0.0 : w * 0.5);
+            double y = InsertionPoint.y - (VerJustify == VdConstVerJust.Top ? h : 0.0);
             double z = InsertionPoint.z;
             return new gPoints(new gPoint[] { new gPoint(x, y, z), new gPoint(x + w, y, z), new gPoint(x + w, y + h, z), new gPoint(x, y + h, z) });
         }

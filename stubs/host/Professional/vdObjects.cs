@@ -17,7 +17,7 @@ namespace VectorDraw.Professional.vdObjects
     /// OnDocumentSelected once more so children get registered too. Document falls back to the
     /// owner's document.
     /// </summary>
-    public abstract partial class vdBaseObject : IDisposable
+    public abstract partial class vdBaseObject
     {
         static int sNextId;
         readonly int mId = Interlocked.Increment(ref sNextId);
@@ -201,7 +201,7 @@ namespace VectorDraw.Professional.vdObjects
     /// A pen color: explicit (SystemColor with AlphaBlending), by layer (also Color256Flag) or by
     /// block, with an optional material image and its matrix.
     /// </summary>
-    public partial class vdColor : IVDSerialise, ICloneable
+    public partial class vdColor : IVDSerialise
     {
         public enum ColorType
         {
@@ -360,7 +360,7 @@ namespace VectorDraw.Professional.vdObjects
     public partial class vdLinearUnits
     {
         /// <summary>Decimal places shown.</summary>
-        public short Precision { get; set; } = 4;
+        public short Precision { get; } = 4;
     }
 
     /// <summary>Kinds of units, named as the IFC unit kinds (units are matched to them by name).</summary>

@@ -1,6 +1,5 @@
 // Stand-in of the CAD host: vdFigure (base of drawable objects) and the table entries (layer, block, text style, ...). Not the host itself; see README.
 using System;
-using System.IO;
 using VectorDraw.Geometry;
 using VectorDraw.Professional.ComponentModel;
 using VectorDraw.Professional.vdCollections;
@@ -19,7 +18,7 @@ namespace VectorDraw.Professional.vdPrimaries
     /// (and its pen) on the render's figure list and AfterDraw pops it; derived figures draw their
     /// primitives in between. The bounding box is cached in mBoundBox until Update.
     /// </summary>
-    public abstract partial class vdFigure : vdPrimary, IvdFigure, ISupport_grLayer
+    public abstract partial class vdFigure : vdPrimary, ISupport_grLayer
     {
         public enum VisibilityEnum
         {

@@ -1,5 +1,4 @@
 // Stand-in of the CAD host: the render pipeline vdRender (matrix, pen-style and figure-list stacks, virtual primitives that draw no pixels), BoundingBoxRender and RenderSelect. Not the host itself; see README.
-using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
@@ -182,7 +181,7 @@ namespace VectorDraw.Render
     /// first), a pen stack (PenStyle; a figure's pen is pushed with the figure) and the list of
     /// figures being drawn. The primitives draw nothing here; derived renders collect them.
     /// </summary>
-    public partial class vdRender : IDisposable
+    public partial class vdRender
     {
         public enum DrawStatus
         {
@@ -477,10 +476,6 @@ namespace VectorDraw.Render
         public override void DrawPLine(object sender, gPoints points)
         {
             Add(points);
-        }
-        public override void DrawImagePolygon(object sender, ImageBind cImage, double angle, Vector scale, gPoints inpoints)
-        {
-            Add(inpoints);
         }
         public override void DrawString(object sender, grTextStyle style, grTextStyleExtra extra, string str, Box textBox)
         {

@@ -56,7 +56,7 @@ namespace VectorDraw.Serialize
         }
     }
 
-    /// <summary>Marks a member as written by script serialization; the optional value is its default.</summary>
+    /// <summary>Marks a member as written by script serialization (nothing here reads the mark).</summary>
     [AttributeUsage(AttributeTargets.All)]
     public partial class ScriptSerializeAttribute : Attribute
     {
@@ -65,10 +65,8 @@ namespace VectorDraw.Serialize
         }
         public ScriptSerializeAttribute(object defaultValue)
         {
-            DefaultValue = defaultValue;
         }
-        public object DefaultValue { get; private set; }
-        public bool CanUseHandleRef { get; set; } = true;
+        public bool CanUseHandleRef { get; set; }
     }
 
     /// <summary>Shows an object's properties expanded in a property grid.</summary>
@@ -119,8 +117,6 @@ namespace VectorDraw.Serialize
         }
         public static object CreateInstance(Type t)
         {
-            if (t.IsValueType)
-                return System.Activator.CreateInstance(t);
             ConstructorInfo c = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
             return c == null || t.IsAbstract ? null : c.Invoke(null);
         }

@@ -23,13 +23,10 @@ namespace VectorDraw.Serialize
         XElement mCurrent;
         readonly Dictionary<object, int> mIds = new Dictionary<object, int>(RefComparer.Instance);
 
-        internal Serializer(vdDocument document, XElement root)
+        internal Serializer(XElement root)
         {
-            Document = document;
             mCurrent = root;
         }
-        /// <summary>The document being written, or null.</summary>
-        public vdDocument Document { get; private set; }
 
         /// <summary>Writes one field of the current object.</summary>
         public void Serialize(object value, string name)
@@ -207,7 +204,7 @@ namespace VectorDraw.Serialize
         internal static IVDSerialise Copy(IVDSerialise src, vdDocument document)
         {
             XElement e = new XElement("f");
-            new Serializer(document, e).Serialize(src, "");
+            new Serializer(e).Serialize(src, "");
             DeSerializer d = new DeSerializer(document);
             object ret = d.Read(e.Element("f"));
             d.RunFixups();
@@ -237,7 +234,7 @@ namespace VectorDraw.Serialize
         }
         static double[] Nums(string s)
         {
-            string[] parts = s.Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] parts = s.Split(',');
             double[] r = new double[parts.Length];
             for (int i = 0; i < parts.Length; i++)
                 r[i] = double.Parse(parts[i], CultureInfo.InvariantCulture);
