@@ -187,7 +187,8 @@ namespace vdTests
 
         /// <summary>
         /// The wall and its door are written as an opening in the wall filled by the door, whichever
-        /// of the two is written first (the storey lists the wall first, then a copy lists the door first).
+        /// of the two is written first (the storey lists the wall first, then a copy lists the door first), also on a
+        /// second save of the same document.
         /// </summary>
         [Fact]
         public void WallAndDoorAreWrittenAsOpeningFilledByTheDoor()
@@ -196,7 +197,10 @@ namespace vdTests
             {
                 string source = IfcTestHelpers.TempFile(".ifc");
                 File.WriteAllText(source, File.ReadAllText(IfcTestHelpers.Data("example.ifc")).Replace("(#67,#88,#99)", order));
-                string path = Save(IfcTestHelpers.Open(source), IFCVersionEnum.IFC4);
+                vdIFCDocument opened = IfcTestHelpers.Open(source);
+                Save(opened, IFCVersionEnum.IFC4);
+                // The second save of the same document must not relate elements of the first.
+                string path = Save(opened, IFCVersionEnum.IFC4);
                 string text = File.ReadAllText(path);
                 Func<string, string> id = gid => Regex.Match(text, @"#(\d+)=IFC[A-Z]+\('" + gid + "'").Groups[1].Value;
                 Assert.Single(Regex.Matches(text, @"=IFCOPENINGELEMENT\("));

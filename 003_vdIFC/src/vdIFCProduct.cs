@@ -228,9 +228,10 @@ namespace vdIFC
             {//the explicit building elements of this is connected with the explicit building elements of the "tmp_connectionelements" object.
                 foreach (vdIFCProduct ifcobj in Connections)
                 {
-                    // Fillings that are not yet exported are skipped here. They create the
-                    // relation themselves through m_ConnectedOwner when they are exported.
-                    if (ifcobj.m_ifcSavedObject != null)
+                    // Fillings that are not yet exported to this database (an element kept
+                    // from an earlier save belongs to another one) are skipped here. They create
+                    // the relation themselves through m_ConnectedOwner when they are exported.
+                    if (ifcobj.m_ifcSavedObject != null && ifcobj.m_ifcSavedObject.Database == db)
                     {
                         GeometryGym.Ifc.IfcOpeningElement opening = new 
                             GeometryGym.Ifc.IfcOpeningElement(m_ifcSavedObject, null, null);
