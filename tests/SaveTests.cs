@@ -114,6 +114,7 @@ namespace vdTests
             Assert.Contains("FILE_SCHEMA(('IFC4'));", text);
             Assert.Contains("IFCTRIANGULATEDFACESET(", text);
             Assert.DoesNotContain("IFCFACETEDBREP(", text);
+            Assert.Matches(@"=IFCWALL\([^;]*,'W1',", text);
 
             vdIFCDocument back = IfcTestHelpers.Open(path);
             Assert.Equal("IFC4", back.FILE_SCHEMA);

@@ -443,11 +443,9 @@ namespace vdIFC
             if (product == null)
                 return;
             vdIFCProperties typeProps = this.FindName(IFC_TYPE_PROPS);
-            if (typeProps == null)
-                return;
-            if (typeProps.Properties.Count == 0)
-                return;
             Type tp = product.GetType();
+            // Without type properties the element's Tag and ObjectType below are still applied.
+            if (typeProps != null)
             foreach (vdXProperty prop in typeProps.Properties)
             {
                 try
