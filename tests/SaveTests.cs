@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -230,6 +231,17 @@ namespace vdTests
             Assert.Equal(2, inserts.Length);
             Assert.Same(inserts[0].Block, inserts[1].Block);
             AssertSameGeometry(ifc, back);
+        }
+
+        /// <summary>IFC4 embeds texture images as blob textures whose raster code is a STEP binary that reads back.</summary>
+        [Fact]
+        public void TexturesAreEmbeddedAsBinaryBlobs()
+        {
+            string path = Save(IfcTestHelpers.Open(IfcTestHelpers.Data("rep_styles.ifc")), IFCVersionEnum.IFC4);
+            Assert.Equal(2, Regex.Matches(File.ReadAllText(path), @"=IFCBLOBTEXTURE\([^;]*,'JPG',""0[0-9A-F]+""\);").Count);
+            vdFigure[] figures = Products(IfcTestHelpers.Open(path)).Single(p => p.Name == "Styled").Entities.Cast<vdFigure>().ToArray();
+            Assert.Equal(new Size(2, 1), new Size(figures[2].PenColor.MaterialImage.ImageBind.Width, figures[2].PenColor.MaterialImage.ImageBind.Height));
+            Assert.Equal(new Size(3, 2), new Size(figures[3].PenColor.MaterialImage.ImageBind.Width, figures[3].PenColor.MaterialImage.ImageBind.Height));
         }
 
         /// <summary>Without a licence the file holds the evaluation element; reading it back skips it.</summary>

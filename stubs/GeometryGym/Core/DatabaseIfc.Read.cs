@@ -186,6 +186,8 @@ namespace GeometryGym.Ifc
             StepEnum e = value as StepEnum;
             if (t == typeof(string))
                 return value as string;
+            if (t == typeof(byte[]))
+                return value is string ? IfcSurfaceTexture.FromBinary((string)value) : null;
             if (t == typeof(double))
                 return value is double || value is int ? (object)System.Convert.ToDouble(value) : null;
             if (t == typeof(int))

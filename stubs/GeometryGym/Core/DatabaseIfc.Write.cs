@@ -124,6 +124,8 @@ namespace GeometryGym.Ifc
                     sb.Append(')');
                 }
             }
+            else if (value is byte[])
+                sb.Append('"').Append(IfcSurfaceTexture.ToBinary((byte[])value)).Append('"');
             else if (value is IList)
             {
                 IList list = (IList)value;

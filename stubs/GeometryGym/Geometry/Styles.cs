@@ -118,10 +118,9 @@ namespace GeometryGym.Ifc
     {
         public string mRasterFormat;
         public byte[] mRasterCode;
-        string RasterCode { get { return ToBinary(mRasterCode); } set { mRasterCode = FromBinary(value); } }
         /// <summary>IFC2X3 declares the raster code as a BOOLEAN, so only its presence is written there.</summary>
         bool RasterCodeFlag { get { return mRasterCode != null && mRasterCode.Length > 0; } set { } }
-        protected internal override string[] StepAttributes(ReleaseVersion release) { return Extend(Inherited(release), "mRasterFormat", release == ReleaseVersion.IFC2x3 ? "RasterCodeFlag" : "RasterCode"); }
+        protected internal override string[] StepAttributes(ReleaseVersion release) { return Extend(Inherited(release), "mRasterFormat", release == ReleaseVersion.IFC2x3 ? "RasterCodeFlag" : "mRasterCode"); }
     }
 
     public partial class IfcPixelTexture : IfcSurfaceTexture
@@ -131,10 +130,10 @@ namespace GeometryGym.Ifc
         public int ColourComponents { get; set; }
         /// <summary>The pixels one after the other, ColourComponents bytes each.</summary>
         public byte[] mPixel = new byte[0];
-        List<string> PixelStep
+        List<byte[]> PixelStep
         {
-            set { mPixel = value.SelectMany(FromBinary).ToArray(); }
-            get { int n = Math.Max(1, ColourComponents); return Enumerable.Range(0, mPixel.Length / n).Select(i => ToBinary(mPixel.Skip(i * n).Take(n).ToArray())).ToList(); }
+            set { mPixel = value.SelectMany(b => b).ToArray(); }
+            get { int n = Math.Max(1, ColourComponents); return Enumerable.Range(0, mPixel.Length / n).Select(i => mPixel.Skip(i * n).Take(n).ToArray()).ToList(); }
         }
         protected internal override string[] StepAttributes(ReleaseVersion release) { return Extend(Inherited(release), "Width", "Height", "ColourComponents", "PixelStep"); }
     }

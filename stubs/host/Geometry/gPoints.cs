@@ -264,7 +264,8 @@ namespace VectorDraw.Geometry
 
     public partial class ByteArray : vdArray<byte>
     {
-        public ByteArray(IEnumerable<byte> items) : base(items)
+        /// <summary>No bytes (a blob texture written without its raster) give an empty array.</summary>
+        public ByteArray(IEnumerable<byte> items) : base(items ?? new byte[0])
         {
         }
     }
