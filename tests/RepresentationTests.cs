@@ -111,6 +111,17 @@ namespace vdTests
                 foreach (vdCurve curve in section)
                     curves.AddBox(curve.BoundingBox);
             AssertBox(curves, -250, -50, 0, 250, 50, 0);
+
+            // An oblique extrusion (radius 150 at (1000,1000), 3000 along (0,0.6,0.8)) is drawn as
+            // its mesh, one sheared cylinder: every drawn point is a vertex of the mesh.
+            vdSectionPath oblique = (vdSectionPath)Figures(doc, "Oblique", typeof(vdSectionPath))[0];
+            AssertPlaced(doc, "Oblique", 850, 850, 0, 1150, 2950, 2400);
+            gPoints mesh = oblique.ToMesh(0).VertexList;
+            var render = new RecordingRender();
+            oblique.Draw(render);
+            var drawn = render.Prims.SelectMany(p => p.Points).ToList();
+            Assert.NotEmpty(drawn);
+            Assert.All(drawn, q => Assert.Contains(mesh, v => gPoint.Distance3D(v, q) < 0.01));
         }
 
         [Fact]
@@ -126,6 +137,12 @@ namespace vdTests
             // A circle of radius 20 along (0,0,0)-(500,0,0)-(500,500,0) in the reference plane.
             Figures(doc, "Surface", typeof(vdSectionPath));
             AssertPlaced(doc, "Surface", 0, -20, -20, 520, 500, 20);
+            // The same path as a composite curve of two segments is swept along both.
+            Figures(doc, "SurfaceComposite", typeof(vdSectionPath));
+            AssertPlaced(doc, "SurfaceComposite", 0, -20, -20, 520, 500, 20);
+            // A full turn about +Y gives the whole ring.
+            Figures(doc, "FullTurn", typeof(vdSectionRevolved));
+            AssertPlaced(doc, "FullTurn", -350, -100, -350, 350, 100, 350);
         }
 
         [Fact]

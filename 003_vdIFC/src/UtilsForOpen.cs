@@ -1214,7 +1214,7 @@ namespace vdIFC
         // The model may store angles in degrees. Convert to radians before the fraction is formed.
         if (revolved.Database.Factory.Options.AngleUnitsInRadians == false)
           angle = Globals.DegreesToRadians(angle);
-        angle = Globals.FixAngle(angle);
+        angle = angle >= Globals.TwoPI ? Globals.TwoPI : Globals.FixAngle(angle);
 
         vdArray<vdArray<vdCurve>> innercurves;
         vdArray<vdCurve> outer = UtilsForOpen.GetProfilesCurves(revolved.SweptArea, doc, out innercurves);
@@ -1226,7 +1226,7 @@ namespace vdIFC
         sect.AxisOrigin = axisorigin;
         sect.StartParam = 0;
         // EndParam is a fraction of a full turn. For example, an angle of PI gives 0.5 and 2*PI
-        // gives 1. FixAngle keeps the angle in range first, so a full turn may wrap to zero.
+        // gives 1. A full turn stays a full turn; smaller angles are kept in range by FixAngle.
         sect.EndParam = (double)(angle / Globals.TwoPI);
 
         vdCurves outerprofile = new vdCurves() { Operation = ClippingOperation.VdOpADD };
@@ -1515,8 +1515,8 @@ namespace vdIFC
         vdArray<vdCurve> outer = GetProfilesCurves(profile.SweptArea, doc, out innercurves);
 
         vdSectionPath ipath = new vdSectionPath(doc.Document);
-        // Only the first directrix curve is used as the sweep path.
-        ipath.Path = new vdCurves(new vdCurve[] { path[0] });
+        // Every directrix curve is part of the sweep path.
+        ipath.Path = new vdCurves(path.ToArray());
         vdCurves outerprofile = new vdCurves() { Operation = ClippingOperation.VdOpADD };
         foreach (vdCurve ccc in outer)
           outerprofile.AddItem(ccc);

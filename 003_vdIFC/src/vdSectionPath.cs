@@ -550,9 +550,9 @@ namespace vdIFC
             mMatrixes = Generate3dPathMatrixes(mPathPoints, GenSectionMatrix);
             mThickness2d = 0;
 
-            // mThickness2d is set only when there is one section, one straight segment, two
-            // matrices and parallel end Z axes. In that case it is the path length measured along
-            // the first matrix's Z. Otherwise it stays 0, which selects face drawing.
+            // mThickness2d is set only when there is one section, one straight segment along the
+            // first matrix's Z, two matrices and parallel end Z axes. In that case it is the path
+            // length measured along that Z. Otherwise it stays 0, which selects face drawing.
             if (mSectionPoints.Count != 1)
                 return;
             if (mPathPoints.Count != 2)
@@ -565,6 +565,9 @@ namespace vdIFC
                 return;
             Matrix m1 = mMatrixes[0].GetInvertion();
             Vector v1 = new Vector(m1.Transform(mPathPoints[1]) - m1.Transform(mPathPoints[0]));
+            // The segment must also run along that Z, or the raised sides would miss the path.
+            if (!Globals.AreEqual(v1.x, 0, Globals.DefaultLinearEquality) || !Globals.AreEqual(v1.y, 0, Globals.DefaultLinearEquality))
+                return;
             mThickness2d = v1.z;
 
         }
