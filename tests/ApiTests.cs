@@ -142,6 +142,15 @@ namespace vdTests
             Assert.Equal(0UL, p.Handle.Value);
             Assert.True(ifc.Project.Site.Products.Add(p));
             Assert.Same(ifc, p.IFCDocument);
+
+            // A storey taken out and added back holds none of its former products and takes them again.
+            vdIFCProduct w = Wall(doc, "W2", 0, 0);
+            vdIFCBuildingStorey held = Storey(ifc, w);
+            vdIFCBuildingStoreys table = ifc.Project.Site.Buildings.FindName("B").BuildingStoreys;
+            table.RemoveAll();
+            Assert.True(table.Add(held));
+            Assert.Equal(0, held.Products.Count);
+            Assert.True(held.Products.Add(w));
         }
 
         [Fact]
@@ -189,6 +198,17 @@ namespace vdTests
             foreach (IIFCGlobalId item in new IIFCGlobalId[] { site, building, storey, p, copy, pcopy })
                 Assert.Null(ifc.GetObjectFromGlobalId(item.IFCGlobalId));
             Assert.Same(ifc.Project, ifc.GetObjectFromGlobalId(ifc.Project.IFCGlobalId));
+
+            // Two storeys of a file with one id: the second gets a fresh id.
+            string file = IfcTestHelpers.TempFile(".ifc");
+            System.IO.File.WriteAllText(file, System.IO.File.ReadAllText(IfcTestHelpers.Data("example.ifc")).Replace(",#45,(#47));", ",#45,(#47,#48));\n#48=IFCBUILDINGSTOREY('3Gj0Er2t8F5z6Tp$Wx4YcT',#5,'Upper Floor',$,$,#46,$,$,.ELEMENT.,3000.);"));
+            vdIFCDocument two = IfcTestHelpers.Open(file);
+            vdIFCBuildingStoreys both = two.Project.Site.Buildings[0].BuildingStoreys;
+            Assert.Equal(2, both.Count);
+            Assert.NotEqual(both[0].IFCGlobalId, both[1].IFCGlobalId);
+            Assert.Equal(22, both[1].IFCGlobalId.Length);
+            Assert.Same(both[0], two.GetObjectFromGlobalId(both[0].IFCGlobalId));
+            Assert.Same(both[1], two.GetObjectFromGlobalId(both[1].IFCGlobalId));
         }
 
         [Fact]
@@ -432,6 +452,7 @@ namespace vdTests
             vdIFCProduct cp = clone.Sites[0].Buildings[0].BuildingStoreys[0].Products[0];
             Assert.NotSame(p, cp);
             Assert.Equal(p.IFCGlobalId, cp.IFCGlobalId);
+            Assert.True(((IvdObjectCollection)clone.Sites[0].Buildings[0].BuildingStoreys[0].Products).RemoveItem(cp));
 
             // MatchProperties takes a copy of the project and links it to the receiving document.
             vdIFCDocument ifc2 = NewIfc(out vdDocument doc2);
@@ -448,6 +469,7 @@ namespace vdTests
             Assert.Same(ifc2, p2.IFCDocument);
             Assert.Same(p, ifc.GetObjectFromGlobalId(p.IFCGlobalId));
             Assert.Same(ifc2.Project.Site, ifc2.GetObjectFromGlobalId(ifc2.Project.Site.IFCGlobalId));
+            Assert.True(((IvdObjectCollection)ifc2.Project.Site.Buildings[0].BuildingStoreys[0].Products).RemoveItem(p2));
 
             // A product copy: same values and id, own properties, placement and entities.
             vdIFCProduct pc = (vdIFCProduct)p.Clone(doc);

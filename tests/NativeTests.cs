@@ -133,6 +133,10 @@ namespace vdTests
             vdIFCProduct wall = reopened.GetObjectFromGlobalId(WallId) as vdIFCProduct;
             Assert.Equal("Wall 1", wall.Name);
             Assert.Same(reopened.GetObjectFromGlobalId(DoorId), Assert.Single(wall.Connections.Cast<vdIFCProduct>()));
+            // The reopened storey knows its products: adding one again is refused.
+            vdIFCProducts products = reopened.Project.Site.Buildings[0].BuildingStoreys[0].Products;
+            Assert.False(products.Add(wall));
+            Assert.Equal(3, products.Count);
         }
     }
 }

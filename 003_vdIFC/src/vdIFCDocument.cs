@@ -92,11 +92,13 @@ namespace vdIFC
 			}
 			else
 			{
-				// The item is registered and its current id is already a key, so nothing changes
-				// here, even if that key belongs to a different item.
+				// The item is registered and its current id is already a key: nothing changes when
+				// the key is its own, and an id that another item holds is replaced by a fresh one.
 				if (GlobalIdTable.ContainsKey(id))
 				{
 					var ret = GlobalIdTable[id];
+					if (!object.ReferenceEquals(ret, item))
+						(item as ISetIFCGlobalId).SetIFCGlobalId("");
 					return;
 				}
 				// The item was registered under an older id; move both entries to the new id so

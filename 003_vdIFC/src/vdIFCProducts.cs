@@ -61,8 +61,9 @@ namespace vdIFC
         {
             if (base.DeSerialize(deserializer, fieldname, value))
                 return true;
-            // Loaded items go straight into mitems and mdictionary is not filled here, so FindItem
-            // cannot see them until they are added again.
+            // Loaded items go straight into mitems and into the Id index, so FindItem sees them.
+            if (fieldname == "_Item" && value is vdIFCProduct)
+                mdictionary[((vdIFCProduct)value).Id] = value;
             return mitems.DeSerialize(deserializer, fieldname, value);
         }
         public override object Clone()
@@ -71,6 +72,8 @@ namespace vdIFC
             item.mitems = new vdArray<vdIFCProduct>();
             foreach (vdIFCProduct product in this.mitems)
                 item.mitems.AddItem(product.Clone(this.Document) as vdIFCProduct);
+            foreach (vdIFCProduct product in item.mitems)
+                item.mdictionary.Add(product.Id, product);
             return item;
         }
         internal override bool SetIFCDocument(vdIFCDocument ifcdocument)
@@ -155,7 +158,7 @@ namespace vdIFC
         {
             base.InternalSetOwner(owner);
             // On detach, the products are first given a null owner by the loop below, then
-            // released again and the array is emptied. The Id index is not cleared here.
+            // released again and the array and the Id index are emptied.
             VectorDraw.Professional.vdObjects.vdBaseObject localowner = owner == null ? null : this;
             for (int i = 0; i < Count; i++)
             {
@@ -170,6 +173,7 @@ namespace vdIFC
                     if (item != null)
                         item.InternalSetOwner(null);
                 }
+                mdictionary.Clear();
                 mitems.RemoveAll();
             }
         }
