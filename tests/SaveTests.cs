@@ -109,6 +109,7 @@ namespace vdTests
         {
             vdIFCDocument ifc = OpenExample();
             ifc.Project.TrueNorth = new Vector(-0.6, 0.8, 0);
+            Product(ifc, WallId).PropertiesGroup.Add("Pset_Probe").Properties.Add("AFloat", 1.5f);
             string path = Save(ifc, IFCVersionEnum.IFC4);
             Assert.Equal(path, ifc.IFCFileName);
             string text = File.ReadAllText(path);
@@ -116,6 +117,7 @@ namespace vdTests
             Assert.Contains("IFCTRIANGULATEDFACESET(", text);
             Assert.DoesNotContain("IFCFACETEDBREP(", text);
             Assert.Matches(@"=IFCWALL\([^;]*,'W1',", text);
+            Assert.Contains("IFCPROPERTYSINGLEVALUE('AFloat',$,IFCREAL(1.5),$)", text);
 
             vdIFCDocument back = IfcTestHelpers.Open(path);
             Assert.Equal("IFC4", back.FILE_SCHEMA);
@@ -256,6 +258,12 @@ namespace vdTests
             Assert.Equal(ifc.Project.Sites.Count, back.Project.Sites.Count);
             Assert.DoesNotContain(Products(back), p => p.IFCType == "IfcVirtualElement");
             Assert.Empty(errors);
+
+            // Its text runs about twice the model's diagonal, whatever the model's size.
+            File.WriteAllText(path, File.ReadAllText(path).Replace("'vdifceval'", "'probe'"));
+            Box eval = Products(IfcTestHelpers.Open(path)).Single(p => p.IFCType == "IfcVirtualElement").BoundingBox;
+            double diagonal = gPoint.Distance3D(ifc.BoundingBox.Min, ifc.BoundingBox.Max);
+            Assert.InRange(gPoint.Distance3D(eval.Min, eval.Max) / diagonal, 1.5, 2.5);
         }
 
         [Fact]

@@ -364,9 +364,9 @@ namespace vdIFC
             Type type = value.GetType();
             if (!type.IsValueType || value is string)
                 return new IfcLabel(value.ToString());
-            else if (type == typeof(double))
-                return new IfcReal((double)value);
-            else if (type == typeof(int) || type == typeof(uint) || type == typeof(float) || type == typeof(byte) || type == typeof(short) || type == typeof(ushort))
+            else if (type == typeof(double) || type == typeof(float))
+                return new IfcReal(Convert.ToDouble(value));
+            else if (type == typeof(int) || type == typeof(uint) || type == typeof(byte) || type == typeof(short) || type == typeof(ushort))
                 return new IfcInteger(Int32.Parse(value.ToString()));
             else if (type == typeof(long) || type == typeof(ulong))
                 return new IfcLabel(value.ToString());

@@ -1083,6 +1083,9 @@ namespace vdIFC
 					Vector right = new Vector(0, 1, 0);
 					Vector sideway = Vector.CrossProduct(up, right);
 					right = Vector.CrossProduct(sideway, up);
+					up.Normalize();
+					right.Normalize();
+					sideway.Normalize();
 					mt.Xdir = up * scalefactor;
 					mt.Ydir = right * scalefactor;
 					mt.Zdir = sideway * scalefactor;
