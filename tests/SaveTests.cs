@@ -109,7 +109,9 @@ namespace vdTests
         {
             vdIFCDocument ifc = OpenExample();
             ifc.Project.TrueNorth = new Vector(-0.6, 0.8, 0);
-            Product(ifc, WallId).PropertiesGroup.Add("Pset_Probe").Properties.Add("AFloat", 1.5f);
+            vdIFCProperties probe = Product(ifc, WallId).PropertiesGroup.Add("Pset_Probe");
+            probe.Properties.Add("AFloat", 1.5f);
+            probe.Properties.Add("AUint", 3000000000u);
             string path = Save(ifc, IFCVersionEnum.IFC4);
             Assert.Equal(path, ifc.IFCFileName);
             string text = File.ReadAllText(path);
@@ -118,6 +120,7 @@ namespace vdTests
             Assert.DoesNotContain("IFCFACETEDBREP(", text);
             Assert.Matches(@"=IFCWALL\([^;]*,'W1',", text);
             Assert.Contains("IFCPROPERTYSINGLEVALUE('AFloat',$,IFCREAL(1.5),$)", text);
+            Assert.Contains("IFCPROPERTYSINGLEVALUE('AUint',$,IFCLABEL('3000000000'),$)", text);
 
             vdIFCDocument back = IfcTestHelpers.Open(path);
             Assert.Equal("IFC4", back.FILE_SCHEMA);

@@ -355,7 +355,8 @@ namespace vdIFC
             return v.ToString();
         }
         /// <summary>
-        /// Null becomes an integer zero. Any type not listed maps to a label.
+        /// Null becomes an integer zero. Any type not listed, and a uint beyond the integer range,
+        /// maps to a label.
         /// </summary>
         static internal IfcValue getIfcValue(object value)
         {
@@ -366,7 +367,7 @@ namespace vdIFC
                 return new IfcLabel(value.ToString());
             else if (type == typeof(double) || type == typeof(float))
                 return new IfcReal(Convert.ToDouble(value));
-            else if (type == typeof(int) || type == typeof(uint) || type == typeof(byte) || type == typeof(short) || type == typeof(ushort))
+            else if (type == typeof(int) || (type == typeof(uint) && (uint)value <= int.MaxValue) || type == typeof(byte) || type == typeof(short) || type == typeof(ushort))
                 return new IfcInteger(Int32.Parse(value.ToString()));
             else if (type == typeof(long) || type == typeof(ulong))
                 return new IfcLabel(value.ToString());
