@@ -182,6 +182,8 @@ namespace vdTests
             vdFigure clip = Figures(doc, "Clip", typeof(vdPolyface))[0];
             Assert.Equal(300.0, (double)clip.XProperties["IFC_thick"]);
             AssertBox(clip.BoundingBox, -200, -100, 0, 200, 100, 300);
+            // A first operand that is not converted (a disk swept round a circle): the union is the second.
+            AssertBox(Figures(doc, "NoFirst", typeof(vdPolyface))[0].BoundingBox, 10, 20, 30, 110, 220, 330);
 
             Type pf = typeof(vdPolyface);
             vdFigure[] p = Figures(doc, "Primitives", pf, pf, pf, pf, pf);

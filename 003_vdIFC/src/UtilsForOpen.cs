@@ -968,14 +968,15 @@ namespace vdIFC
       }
       double thick = 0;
       // The thickness is the length of the first operand's extrusion path. Half-space cutters are
-      // lengthened by it so they reach through the whole solid.
+      // lengthened by it so they reach through the whole solid. A first operand that could not be
+      // converted gives none.
       if (fig1 is vdSectionPath)
       {
         thick = (fig1 as vdSectionPath).Path[0].Length();
       }
       else 
       {
-        if (fig1.XProperties["IFC_thick"] != null)
+        if (fig1 != null && fig1.XProperties["IFC_thick"] != null)
           thick = (double)fig1.XProperties["IFC_thick"];
       }
       if (fig2 != null && fig2.XProperties["IFC_section"] != null)
