@@ -750,10 +750,11 @@ namespace vdIFC
 								representations.Add(decomp.Representation, decomp.Representation);
 								foreach (var rep in decomp.Representation.Representations)
 								{
-									// Part geometry is merged into the host product's entity list;
+									// Part geometry is merged into the host product's entity list,
+									// its world placement brought back through the host's inverse;
 									// the part object built below is not added to any collection,
 									// and only its id is kept through decomposes.
-									UtilsForOpen.createfigures(rep, Matrix.Identity, ents, this, product, refLine);
+									UtilsForOpen.createfigures(rep, UtilsForOpen.LocalPlaceMentMatrix(decomp.Placement as GeometryGym.Ifc.IfcLocalPlacement) * placementMatrix.GetInvertion(), ents, this, product, refLine);
 								}
 							}
 
@@ -804,7 +805,7 @@ namespace vdIFC
 									placement = UtilsForOpen.PlaceMentMatrix(ifclocalplace.RelativePlacement);
 								else
 								{
-									placement = placementMatrix.GetInvertion() * UtilsForOpen.LocalPlaceMentMatrix(ifclocalplace);
+									placement = UtilsForOpen.LocalPlaceMentMatrix(ifclocalplace) * placementMatrix.GetInvertion();
 								}
 							}
 
