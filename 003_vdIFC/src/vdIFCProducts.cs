@@ -292,8 +292,8 @@ namespace vdIFC
         void IvdClearEraseItems.ClearEraseItems()
         {
             // Products that survive are gathered first. The collection is then rebuilt through
-            // Add, which rebuilds the Id index, sets the owner and records undo history for each
-            // one.
+            // Add, which rebuilds the Id index and sets the owner; undo recording is off meanwhile,
+            // so undoing does not mark the survivors deleted.
             vdArray<vdIFCProduct> arr = new vdArray<vdIFCProduct>();
             foreach (vdIFCProduct prod in this)
             {
@@ -314,10 +314,14 @@ namespace vdIFC
             }
             mdictionary.Clear();
             mitems.RemoveAll();
+            if (Document != null)
+                Document.UndoHistory.PushEnable(false);
             foreach (var el in arr)
             {
                 this.Add(el);
             }
+            if (Document != null)
+                Document.UndoHistory.PopEnable();
         }
     }
 }
