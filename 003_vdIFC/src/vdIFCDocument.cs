@@ -359,6 +359,8 @@ namespace vdIFC
 			// Saved here and restored in finally, so any change the geometry conversion makes to
 			// the global tolerance does not outlive the load.
 			double deq = Globals.DefaultPointOnPlaneEquality;
+			// The document's active pen color is saved and restored in finally the same way.
+			vdColor cc = this.Document.ActivePenColor;
 			bool ret = true;
 			try
 			{
@@ -367,7 +369,6 @@ namespace vdIFC
 				dbIfc.ReadIFCFile(filename, this.Document);
 				this.Document.MeterProgress.stop();
 				this.mFILE_SCHEMA = dbIfc.mFILE_SCHEMA;
-				vdColor cc = this.Document.ActivePenColor;
 				this.Document.ActivePenColor = new vdColor(vdColor.ColorType.Color256Flag);
 				this.PenColor = new vdColor(vdColor.ColorType.Color256Flag);
 
@@ -643,10 +644,6 @@ namespace vdIFC
 					}
 				}
 
-				// The pen color is restored only on success; if an exception is thrown the changed
-				// color stays active.
-				this.Document.ActivePenColor = cc;
-
 				this.mIfcFileName = filename;
 				dbIfc = null;
 			}
@@ -657,6 +654,7 @@ namespace vdIFC
 			finally
 			{
 				Globals.DefaultPointOnPlaneEquality = deq;
+				this.Document.ActivePenColor = cc;
 				this.Document.UndoHistory.PopEnable();
 				UtilsForOpen.printDictionay(this);
 			}
