@@ -31,6 +31,20 @@ namespace vdTests
             return vdIFCComponent.Open(NewDocument(errors), path);
         }
 
+        /// <summary>Every product of every site, building and storey.</summary>
+        public static IEnumerable<vdIFCProduct> Products(vdIFCDocument ifc)
+        {
+            foreach (vdIFCSite site in ifc.Project.Sites)
+            {
+                foreach (vdIFCProduct p in site.Products)
+                    yield return p;
+                foreach (vdIFCBuilding building in site.Buildings)
+                    foreach (vdIFCBuildingStorey storey in building.BuildingStoreys)
+                        foreach (vdIFCProduct p in storey.Products)
+                            yield return p;
+            }
+        }
+
         public static string TempFile(string extension)
         {
             return Path.Combine(Path.GetTempPath(), "vdtests_" + Guid.NewGuid().ToString("N") + extension);

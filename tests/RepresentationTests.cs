@@ -30,23 +30,10 @@ namespace vdTests
             return doc;
         }
 
-        static IEnumerable<vdIFCProduct> Products(vdIFCDocument doc)
-        {
-            foreach (vdIFCSite site in doc.Project.Sites)
-            {
-                foreach (vdIFCProduct p in site.Products)
-                    yield return p;
-                foreach (vdIFCBuilding b in site.Buildings)
-                    foreach (vdIFCBuildingStorey s in b.BuildingStoreys)
-                        foreach (vdIFCProduct p in s.Products)
-                            yield return p;
-            }
-        }
-
         /// <summary>The product's figures, checked to be of the given types in order.</summary>
         static vdFigure[] Figures(vdIFCDocument doc, string name, params Type[] types)
         {
-            vdIFCProduct product = Products(doc).Single(p => p.Name == name);
+            vdIFCProduct product = IfcTestHelpers.Products(doc).Single(p => p.Name == name);
             vdFigure[] figures = product.Entities.Cast<vdFigure>().ToArray();
             Assert.Equal(types, figures.Select(f => f.GetType()).ToArray());
             return figures;
@@ -63,7 +50,7 @@ namespace vdTests
         /// <summary>The product's world box, given as the local box it must come from.</summary>
         static void AssertPlaced(vdIFCDocument doc, string name, double x0, double y0, double z0, double x1, double y1, double z1)
         {
-            AssertBox(Products(doc).Single(p => p.Name == name).BoundingBox, 1000 - y1, 2000 + x0, 500 + z0, 1000 - y0, 2000 + x1, 500 + z1);
+            AssertBox(IfcTestHelpers.Products(doc).Single(p => p.Name == name).BoundingBox, 1000 - y1, 2000 + x0, 500 + z0, 1000 - y0, 2000 + x1, 500 + z1);
         }
 
         static int Faces(vdFigure f)
@@ -248,7 +235,7 @@ namespace vdTests
         public void StylesGiveColoursTexturesAndLayers()
         {
             vdIFCDocument doc = OpenRep("rep_styles.ifc");
-            vdIFCProduct product = Products(doc).Single(p => p.Name == "Styled");
+            vdIFCProduct product = IfcTestHelpers.Products(doc).Single(p => p.Name == "Styled");
             vdFigure[] f = product.Entities.Cast<vdFigure>().ToArray();
             Assert.Equal(7, f.Length);
             // Red at transparency 0.25, on the figure or (ByBlock) on the product.

@@ -30,20 +30,7 @@ namespace vdTests
             return path;
         }
 
-        static IEnumerable<vdIFCProduct> Products(vdIFCDocument ifc)
-        {
-            foreach (vdIFCSite site in ifc.Project.Sites)
-            {
-                foreach (vdIFCProduct p in site.Products)
-                    yield return p;
-                foreach (vdIFCBuilding building in site.Buildings)
-                    foreach (vdIFCBuildingStorey storey in building.BuildingStoreys)
-                        foreach (vdIFCProduct p in storey.Products)
-                            yield return p;
-            }
-        }
-
-        static vdIFCProduct Product(vdIFCDocument ifc, string globalid) => Products(ifc).Single(p => p.IFCGlobalId == globalid);
+        static vdIFCProduct Product(vdIFCDocument ifc, string globalid) => IfcTestHelpers.Products(ifc).Single(p => p.IFCGlobalId == globalid);
 
         static string Text(object value) => value is double ? ((double)value).ToString("R", CultureInfo.InvariantCulture) : Convert.ToString(value, CultureInfo.InvariantCulture);
 
@@ -78,7 +65,7 @@ namespace vdTests
                     }
                 }
             }
-            foreach (vdIFCProduct p in Products(ifc))
+            foreach (vdIFCProduct p in IfcTestHelpers.Products(ifc))
             {
                 lines.Add(string.Join("|", p.IFCType, p.Name, p.Description, p.IFCGlobalId, p.Owner?.Owner?.GetType().Name));
                 lines.AddRange(Properties(p.Name, p.PropertiesGroup));
@@ -100,7 +87,7 @@ namespace vdTests
         /// <summary>Every product of the source comes back with the same bounding box.</summary>
         static void AssertSameGeometry(vdIFCDocument source, vdIFCDocument back)
         {
-            foreach (vdIFCProduct p in Products(source))
+            foreach (vdIFCProduct p in IfcTestHelpers.Products(source))
                 AssertSameBox(p.BoundingBox, Product(back, p.IFCGlobalId).BoundingBox);
         }
 
@@ -232,7 +219,7 @@ namespace vdTests
             Assert.Single(Regex.Matches(text, @"=IFCREPRESENTATIONMAP\("));
             Assert.Equal(2, Regex.Matches(text, @"=IFCMAPPEDITEM\(").Count);
             vdIFCDocument back = IfcTestHelpers.Open(path);
-            vdInsert[] inserts = Products(back).Select(p => Assert.IsType<vdInsert>(Assert.Single(p.Entities.Cast<vdFigure>()))).ToArray();
+            vdInsert[] inserts = IfcTestHelpers.Products(back).Select(p => Assert.IsType<vdInsert>(Assert.Single(p.Entities.Cast<vdFigure>()))).ToArray();
             Assert.Equal(2, inserts.Length);
             Assert.Same(inserts[0].Block, inserts[1].Block);
             AssertSameGeometry(ifc, back);
@@ -244,7 +231,7 @@ namespace vdTests
         {
             string path = Save(IfcTestHelpers.Open(IfcTestHelpers.Data("rep_styles.ifc")), IFCVersionEnum.IFC4);
             Assert.Equal(2, Regex.Matches(File.ReadAllText(path), @"=IFCBLOBTEXTURE\([^;]*,'JPG',""0[0-9A-F]+""\);").Count);
-            vdFigure[] figures = Products(IfcTestHelpers.Open(path)).Single(p => p.Name == "Styled").Entities.Cast<vdFigure>().ToArray();
+            vdFigure[] figures = IfcTestHelpers.Products(IfcTestHelpers.Open(path)).Single(p => p.Name == "Styled").Entities.Cast<vdFigure>().ToArray();
             Assert.Equal(new Size(2, 1), new Size(figures[2].PenColor.MaterialImage.ImageBind.Width, figures[2].PenColor.MaterialImage.ImageBind.Height));
             Assert.Equal(new Size(3, 2), new Size(figures[3].PenColor.MaterialImage.ImageBind.Width, figures[3].PenColor.MaterialImage.ImageBind.Height));
         }
@@ -259,12 +246,12 @@ namespace vdTests
             List<string> errors = new List<string>();
             vdIFCDocument back = IfcTestHelpers.Open(path, errors);
             Assert.Equal(ifc.Project.Sites.Count, back.Project.Sites.Count);
-            Assert.DoesNotContain(Products(back), p => p.IFCType == "IfcVirtualElement");
+            Assert.DoesNotContain(IfcTestHelpers.Products(back), p => p.IFCType == "IfcVirtualElement");
             Assert.Empty(errors);
 
             // Its text runs about twice the model's diagonal, whatever the model's size.
             File.WriteAllText(path, File.ReadAllText(path).Replace("'vdifceval'", "'probe'"));
-            Box eval = Products(IfcTestHelpers.Open(path)).Single(p => p.IFCType == "IfcVirtualElement").BoundingBox;
+            Box eval = IfcTestHelpers.Products(IfcTestHelpers.Open(path)).Single(p => p.IFCType == "IfcVirtualElement").BoundingBox;
             double diagonal = gPoint.Distance3D(ifc.BoundingBox.Min, ifc.BoundingBox.Max);
             Assert.InRange(gPoint.Distance3D(eval.Min, eval.Max) / diagonal, 1.5, 2.5);
         }
