@@ -1,4 +1,4 @@
-// Replacement of the IFC toolkit: helpers of the entity base for the STEP form. Own code written from the callers in 003_vdIFC; see README.
+// Replacement of the IFC toolkit: helpers of the entity base for the STEP form. Own code written from the callers in vdIFC; see README.
 namespace GeometryGym.Ifc
 {
     public abstract partial class BaseClassIfc

@@ -1,4 +1,4 @@
-// Replacement of the IFC toolkit: the base of every IFC entity (index, database, STEP attribute order). Own code written from the callers in 003_vdIFC; see README.
+// Replacement of the IFC toolkit: the base of every IFC entity (index, database, STEP attribute order). Own code written from the callers in vdIFC; see README.
 namespace GeometryGym.Ifc
 {
     public abstract partial class BaseClassIfc

@@ -1,4 +1,4 @@
-// Replacement of the IFC toolkit: reading an ISO 10303-21 (STEP) IFC file into entities by reflection on their STEP attributes. Own code written from the callers in 003_vdIFC; see README.
+// Replacement of the IFC toolkit: reading an ISO 10303-21 (STEP) IFC file into entities by reflection on their STEP attributes. Own code written from the callers in vdIFC; see README.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Replacement of the IFC toolkit: the database of IFC entities (registration, release, factory, units found on reading). Own code written from the callers in 003_vdIFC; see README.
+// Replacement of the IFC toolkit: the database of IFC entities (registration, release, factory, units found on reading). Own code written from the callers in vdIFC; see README.
 using System;
 using System.Collections.Generic;
 

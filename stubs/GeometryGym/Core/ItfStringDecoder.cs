@@ -1,4 +1,4 @@
-// Replacement of the IFC toolkit: STEP string escapes (decoding and encoding). Own code written from the callers in 003_vdIFC; see README.
+// Replacement of the IFC toolkit: STEP string escapes (decoding and encoding). Own code written from the callers in vdIFC; see README.
 using System.Globalization;
 using System.Text;
 

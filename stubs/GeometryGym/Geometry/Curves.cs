@@ -1,4 +1,4 @@
-// Replacement of the IFC toolkit: curves (polylines, conics, lines, trimmed, composite, B-spline, indexed). Own code written from the callers in 003_vdIFC; see README.
+// Replacement of the IFC toolkit: curves (polylines, conics, lines, trimmed, composite, B-spline, indexed). Own code written from the callers in vdIFC; see README.
 using System;
 using System.Collections.Generic;
 using System.Linq;

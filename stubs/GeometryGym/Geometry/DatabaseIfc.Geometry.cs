@@ -1,4 +1,4 @@
-// Replacement of the IFC toolkit: what the database keeps for the geometry it creates. Own code written from the callers in 003_vdIFC; see README.
+// Replacement of the IFC toolkit: what the database keeps for the geometry it creates. Own code written from the callers in vdIFC; see README.
 namespace GeometryGym.Ifc
 {
     public partial class DatabaseIfc

@@ -1,4 +1,4 @@
-// Replacement of the IFC toolkit: representation items, contexts, representations, mapped items, layers. Own code written from the callers in 003_vdIFC; see README.
+// Replacement of the IFC toolkit: representation items, contexts, representations, mapped items, layers. Own code written from the callers in vdIFC; see README.
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;

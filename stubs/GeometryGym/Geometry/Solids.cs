@@ -1,4 +1,4 @@
-// Replacement of the IFC toolkit: solids, faces and shells, tessellated face sets, booleans, half spaces, CSG primitives, surfaces. Own code written from the callers in 003_vdIFC; see README.
+// Replacement of the IFC toolkit: solids, faces and shells, tessellated face sets, booleans, half spaces, CSG primitives, surfaces. Own code written from the callers in vdIFC; see README.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

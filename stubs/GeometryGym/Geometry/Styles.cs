@@ -1,4 +1,4 @@
-// Replacement of the IFC toolkit: styled items, presentation and surface styles, textures, texture maps, colours. Own code written from the callers in 003_vdIFC; see README.
+// Replacement of the IFC toolkit: styled items, presentation and surface styles, textures, texture maps, colours. Own code written from the callers in vdIFC; see README.
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -1,4 +1,4 @@
-// Replacement of the IFC toolkit: owner history, person, organization, application and postal address. Own code written from the callers in 003_vdIFC; see README.
+// Replacement of the IFC toolkit: owner history, person, organization, application and postal address. Own code written from the callers in vdIFC; see README.
 using System.Collections.Generic;
 
 namespace GeometryGym.Ifc

@@ -1,4 +1,4 @@
-// Replacement of the IFC toolkit: elements (building elements, openings, virtual and other elements the plug-in exports). Own code written from the callers in 003_vdIFC; see README.
+// Replacement of the IFC toolkit: elements (building elements, openings, virtual and other elements the plug-in exports). Own code written from the callers in vdIFC; see README.
 // Predefined and shape types are not kept: written $ where optional (IFC4), and NOTDEFINED where IFC2X3 requires one.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,4 +1,4 @@
-// Replacement of the IFC toolkit: rooted objects (root, object definition, object, context, project, types, product). Own code written from the callers in 003_vdIFC; see README.
+// Replacement of the IFC toolkit: rooted objects (root, object definition, object, context, project, types, product). Own code written from the callers in vdIFC; see README.
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 

@@ -1,4 +1,4 @@
-// Replacement of the IFC toolkit: property sets, properties, element quantities and quantities. Own code written from the callers in 003_vdIFC; see README.
+// Replacement of the IFC toolkit: property sets, properties, element quantities and quantities. Own code written from the callers in vdIFC; see README.
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,4 +1,4 @@
-// Replacement of the IFC toolkit: relations (aggregation, containment, voids, fills, property definitions, declarations); each fills the inverse lists of what it relates. Own code written from the callers in 003_vdIFC; see README.
+// Replacement of the IFC toolkit: relations (aggregation, containment, voids, fills, property definitions, declarations); each fills the inverse lists of what it relates. Own code written from the callers in vdIFC; see README.
 using System.Collections.Generic;
 
 namespace GeometryGym.Ifc

@@ -1,4 +1,4 @@
-// Replacement of the IFC toolkit: units (SI, conversion based, measure with unit, assignment) and their enumerations. Own code written from the callers in 003_vdIFC; see README.
+// Replacement of the IFC toolkit: units (SI, conversion based, measure with unit, assignment) and their enumerations. Own code written from the callers in vdIFC; see README.
 using System.Collections.Generic;
 
 namespace GeometryGym.Ifc

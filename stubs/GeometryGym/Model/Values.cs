@@ -1,4 +1,4 @@
-// Replacement of the IFC toolkit: defined-type values (labels, numbers, measures) that property values and unit factors hold. Own code written from the callers in 003_vdIFC; see README.
+// Replacement of the IFC toolkit: defined-type values (labels, numbers, measures) that property values and unit factors hold. Own code written from the callers in vdIFC; see README.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
