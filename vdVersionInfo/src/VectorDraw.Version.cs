@@ -9,18 +9,18 @@ namespace vdVersionInfo
         private const string RevisionMajor = "1";
         private const string RevisionBuild = "2";
 
-        internal const string Standard = "8." + Minor + "." + RevisionMajor + "." + RevisionBuild + "";
+        internal const string Standard = Major + "." + Minor + "." + RevisionMajor + "." + RevisionBuild;
 #if CONVERTER_4
-        internal const string Converter4 = "4." + Minor + "." + RevisionMajor + "." + RevisionBuild + "";
+        internal const string Converter4 = "4." + Minor + "." + RevisionMajor + "." + RevisionBuild;
 #endif
 
         internal const string build = Minor;
 
-        internal const string VDFRAMECONTROL_WRAPPER = "_vdFrameComWrapper (8.x)";
-        internal const string VDGRIDCONTROL_WRAPPER = "_vdGripComWrapper (8.x)";
-        internal const string VDPROCONTROL_WRAPPER = "_vdProComWrapper (8.x)";
-        internal const string VDCOMMANDLINECONTROL_WRAPPER = "VectorDraw CommandLine Control (8.x)";
-        internal const string VDRAWCOMPONENTS = "VectorDraw Components (8.x)";
+        internal const string VDFRAMECONTROL_WRAPPER = "_vdFrameComWrapper (" + Major + ".x)";
+        internal const string VDGRIDCONTROL_WRAPPER = "_vdGripComWrapper (" + Major + ".x)";
+        internal const string VDPROCONTROL_WRAPPER = "_vdProComWrapper (" + Major + ".x)";
+        internal const string VDCOMMANDLINECONTROL_WRAPPER = "VectorDraw CommandLine Control (" + Major + ".x)";
+        internal const string VDRAWCOMPONENTS = "VectorDraw Components (" + Major + ".x)";
         internal const string GUID_VECTRODRAW_ACTIONS_LIB = "963BC29C-6F91-433a-88ED-59F08D1C7141";
         internal const string GUID_VECTRODRAW_GEOMETRY_LIB = "97F70494-3355-4d25-8A9B-26E5CD846E50";
         internal const string GUID_VECTRODRAW_RENDER_LIB = "977F5B5D-8198-4f41-B2CB-25B742DF61ED";
