@@ -287,25 +287,25 @@ namespace vdIFC
               IfcSurfaceStyleWithTextures texture = styles.Styles[i] as IfcSurfaceStyleWithTextures;
               if (texture.mTextures.Count > 0)
               {
-                IfcSurfaceTexture texture1 = texture.Database[texture.mTextures[0]] as IfcSurfaceTexture;
-                if (texture1 != null)
+                IfcSurfaceTexture surfaceTexture = texture.Database[texture.mTextures[0]] as IfcSurfaceTexture;
+                if (surfaceTexture != null)
                 {
                   // Images are keyed by the texture's model index, so a texture used by many items
                   // is decoded once.
-                  string id = string.Format("IFC_{0}", texture1.Index);
+                  string id = string.Format("IFC_{0}", surfaceTexture.Index);
                   vdImageDef img = doc.Document.Images.FindName(id);
                   if (img == null)
                   {
                     img = doc.Document.Images.Add(id);
-                    if (texture1 is IfcImageTexture)
+                    if (surfaceTexture is IfcImageTexture)
                     {
-                      img.FileName = (texture1 as IfcImageTexture).UrlReference;
+                      img.FileName = (surfaceTexture as IfcImageTexture).UrlReference;
                     }
-                    else if (texture1 is IfcPixelTexture)
+                    else if (surfaceTexture is IfcPixelTexture)
                     {
                       PixelFormat format = PixelFormat.Format24bppRgb;
-                      byte[] pixels = (texture1 as IfcPixelTexture).mPixel;
-                      int colors = (texture1 as IfcPixelTexture).ColourComponents;
+                      byte[] pixels = (surfaceTexture as IfcPixelTexture).mPixel;
+                      int colors = (surfaceTexture as IfcPixelTexture).ColourComponents;
                       // The format follows the number of colour components per pixel. Any other
                       // count keeps 24-bit RGB.
                       if (colors == 1)
@@ -316,7 +316,7 @@ namespace vdIFC
                         format = PixelFormat.Format24bppRgb;
                       else if (colors == 4)
                         format = PixelFormat.Format32bppPArgb;
-                      Bitmap bitmap = new Bitmap((texture1 as IfcPixelTexture).Width, (texture1 as IfcPixelTexture).Height, format);
+                      Bitmap bitmap = new Bitmap((surfaceTexture as IfcPixelTexture).Width, (surfaceTexture as IfcPixelTexture).Height, format);
                       BitmapData bitmapData = bitmap.LockBits(new System.Drawing.Rectangle(0, 0, bitmap.Width, bitmap.Height), ImageLockMode.ReadWrite, format);
                       long bufferSize = (long)Math.Abs(bitmapData.Stride) * bitmapData.Height;
                       // The copy is capped at the smaller of the pixel array and the locked
@@ -333,9 +333,9 @@ namespace vdIFC
                       ms.Close();
                       bitmap.Dispose();
                     }
-                    else if (texture1 is IfcBlobTexture)
+                    else if (surfaceTexture is IfcBlobTexture)
                     {
-                      img.InternalSetBytes(new ByteArray((texture1 as IfcBlobTexture).mRasterCode));
+                      img.InternalSetBytes(new ByteArray((surfaceTexture as IfcBlobTexture).mRasterCode));
                     }
                   }
 
@@ -346,7 +346,7 @@ namespace vdIFC
                   color.MaterialImage = img;
                   // The texture transform (optional, identity when absent) is inverted before it is
                   // combined into the material matrix.
-                  Matrix mt = texture1.TextureTransform == null ? new Matrix() : GetMatrix(texture1.TextureTransform);
+                  Matrix mt = surfaceTexture.TextureTransform == null ? new Matrix() : GetMatrix(surfaceTexture.TextureTransform);
                   Matrix t = mt.GetInvertion();
                   color.MaterialMatrix =  color.MaterialMatrix * t;
                 }
@@ -645,9 +645,9 @@ namespace vdIFC
       // from the new start to the new end.
       if (!tc.SenseAgreement)
       {
-        IfcTrimmingSelect trim3 = trim1;
+        IfcTrimmingSelect temp = trim1;
         trim1 = trim2;
-        trim2 = trim3;
+        trim2 = temp;
       }
       double startparam = curve.getStartParam();
       double endparam = curve.getEndParam();
@@ -726,13 +726,13 @@ namespace vdIFC
       if (curve is IfcPolyline)
       {
         IfcPolyline polyline = curve as IfcPolyline;
-        Vertexes vertexlistArr1 = new Vertexes();
+        Vertexes vertexlist = new Vertexes();
         for (int j = 0; j < polyline.Points.Count; j++)
         {
           gPoint p1 = new gPoint(polyline.Points[j].Coordinates.Item1, polyline.Points[j].Coordinates.Item2, polyline.Points[j].Coordinates.Item3);
-          vertexlistArr1.Add(p1);
+          vertexlist.Add(p1);
         }
-        vdCurve poly = new vdPolyline() { VertexList = vertexlistArr1 };
+        vdCurve poly = new vdPolyline() { VertexList = vertexlist };
         curves.AddItem(poly);
       }
       else if (curve is IfcTrimmedCurve)
@@ -767,9 +767,9 @@ namespace vdIFC
         }
         else if (trimmed.BasisCurve is IfcEllipse)
         {
-          IfcEllipse line = (trimmed.BasisCurve as IfcEllipse);
-          Matrix mt = PlaceMentMatrix(line.Position);
-          vdCurve fig = new vdEllipse() { MajorLength = line.SemiAxis1, MinorLength = line.SemiAxis2, StartAngle = 0, EndAngle = Globals.TwoPI };
+          IfcEllipse ellipse = (trimmed.BasisCurve as IfcEllipse);
+          Matrix mt = PlaceMentMatrix(ellipse.Position);
+          vdCurve fig = new vdEllipse() { MajorLength = ellipse.SemiAxis1, MinorLength = ellipse.SemiAxis2, StartAngle = 0, EndAngle = Globals.TwoPI };
           Matrix world2ecs = mt.GetInvertion();
           Break(ref fig, trimmed, world2ecs);
           fig.Transformby(mt);
@@ -866,9 +866,9 @@ namespace vdIFC
       }
       else if (curve is IfcEllipse)
       {
-        IfcEllipse line = (curve as IfcEllipse);
-        Matrix mt = PlaceMentMatrix(line.Position);
-        vdCurve fig = new vdEllipse() { MajorLength = line.SemiAxis1, MinorLength = line.SemiAxis2, StartAngle = 0, EndAngle = Globals.TwoPI };
+        IfcEllipse ellipse = (curve as IfcEllipse);
+        Matrix mt = PlaceMentMatrix(ellipse.Position);
+        vdCurve fig = new vdEllipse() { MajorLength = ellipse.SemiAxis1, MinorLength = ellipse.SemiAxis2, StartAngle = 0, EndAngle = Globals.TwoPI };
         fig.Transformby(mt);
         curves.AddItem(fig);
       }
@@ -884,23 +884,23 @@ namespace vdIFC
       }
       else if (curve is IfcBSplineCurveWithKnots)
       {
-        IfcBSplineCurveWithKnots curves2 = curve as IfcBSplineCurveWithKnots;
+        IfcBSplineCurveWithKnots bspline = curve as IfcBSplineCurveWithKnots;
         Vertexes vertexes = new Vertexes();
-        for (int k = 0; k < curves2.ControlPointsList.Count; k++)
+        for (int k = 0; k < bspline.ControlPointsList.Count; k++)
         {
-          gPoint p1 = new gPoint(curves2.ControlPointsList[k].Coordinates.Item1, curves2.ControlPointsList[k].Coordinates.Item2, curves2.ControlPointsList[k].Coordinates.Item3);
+          gPoint p1 = new gPoint(bspline.ControlPointsList[k].Coordinates.Item1, bspline.ControlPointsList[k].Coordinates.Item2, bspline.ControlPointsList[k].Coordinates.Item3);
           vertexes.Add(p1);
         }
         DoubleArray knots = new DoubleArray();
-        for (int k = 0; k < curves2.Knots.Count; k++)
+        for (int k = 0; k < bspline.Knots.Count; k++)
         {
-          knots.Add(curves2.Knots[k]);
+          knots.Add(bspline.Knots[k]);
         }
         vdPolyline newline = new vdPolyline()
         {
           VertexList = vertexes,
           Knots =knots,
-          SPlineFlag = (curves2.Degree == 2) ? VdConstSplineFlag.VdUniformQSplinePoly : VdConstSplineFlag.VdUniformCSplinePoly
+          SPlineFlag = (bspline.Degree == 2) ? VdConstSplineFlag.VdUniformQSplinePoly : VdConstSplineFlag.VdUniformCSplinePoly
         };
         curves.AddItem(newline);
       }
@@ -1004,8 +1004,8 @@ namespace vdIFC
       // place, and pf2 stays null, so the sliced pf1 is returned.
       if (pf1 != null && fig2 != null && fig2.XProperties["IFC_section_slice"] != null)
       {
-        object[] tmp2 = fig2.XProperties["IFC_section_slice"] as object[];
-        if (!Slice(pf1, tmp2[0] as gPoint, tmp2[1] as Vector, true, false, product, doc.Document))
+        object[] slice = fig2.XProperties["IFC_section_slice"] as object[];
+        if (!Slice(pf1, slice[0] as gPoint, slice[1] as Vector, true, false, product, doc.Document))
         {}
       }
       else if (fig2 is vdPolyface)
@@ -1158,7 +1158,7 @@ namespace vdIFC
           }
           //directrix
 
-          vdArray<vdCurve> curves2 = UtilsForOpen.CurvePoints(((IfcSweptDiskSolid)ritem).Directrix as IfcBoundedCurve , 0);
+          vdArray<vdCurve> directrix = UtilsForOpen.CurvePoints(((IfcSweptDiskSolid)ritem).Directrix as IfcBoundedCurve , 0);
           vdSectionPath section = new vdSectionPath(doc.Document);
 
           section.Sections = path;
@@ -1166,7 +1166,7 @@ namespace vdIFC
             // The start and end parameters limit which part of the directrix is swept.
             section.StartParam = swept.StartParam;
             section.EndParam = swept.EndParam;
-            foreach (vdCurve curve in curves2)
+            foreach (vdCurve curve in directrix)
             {
               section.Path.AddItem(curve);
             }
@@ -1347,11 +1347,11 @@ namespace vdIFC
           vdArray<ClippingOperation> faceOps = new vdArray<ClippingOperation>();
 
           gPoints items = new gPoints();
-          foreach (int index11 in ipface.CoordIndex)
+          foreach (int index in ipface.CoordIndex)
           {
             // Face indices are 1-based into the coordinate list. Each point is copied so the plane
             // transform does not change cList, which other faces share.
-            items.Add(new gPoint(cList[index11 - 1]));
+            items.Add(new gPoint(cList[index - 1]));
           }
           Vector n = GetPointsNormal(items);
           Matrix mm2 = new Matrix();
@@ -1367,11 +1367,11 @@ namespace vdIFC
           {
             foreach (ReadOnlyCollection<int> innerPolygon in (ipface as IfcIndexedPolygonalFaceWithVoids).InnerCoordIndices)
             {
-              gPoints items2 = new gPoints();
+              gPoints innerItems = new gPoints();
               foreach (int index2 in innerPolygon)
-                items2.Add(new gPoint(cList[index2 - 1]));
-              mm2.Transform(items2);
-              polygons.AddItem(items2);
+                innerItems.Add(new gPoint(cList[index2 - 1]));
+              mm2.Transform(innerItems);
+              polygons.AddItem(innerItems);
               faceOps.AddItem(ClippingOperation.VdOpADDToVoid);
             }
           }
@@ -1404,21 +1404,21 @@ namespace vdIFC
             allfaces.AddItem(useFace);
           }
         }
-        ClippingPolyFace tmp2 = new ClippingPolyFace();
+        ClippingPolyFace merged = new ClippingPolyFace();
         foreach (ClippingPolyFace ccface in allfaces)
         {
-          tmp2.Merge(ccface, true);
+          merged.Merge(ccface, true);
         }
 
         vdPolyface pf = new vdPolyface(doc.Document) {SelectingMode = PolyFaceSelectingMode.PolyFaceBasicInformation };
         {
           gPoints gc = new gPoints();
 
-          foreach (Vertex vert in tmp2.vertices)
+          foreach (Vertex vert in merged.vertices)
           {
             gc.Add(new gPoint(vert.VertexPoint));
           }
-          pf.FaceList = tmp2.facelist;
+          pf.FaceList = merged.facelist;
           pf.VertexList = gc;
           fillstyle(doc, product, face, pf, tmpStyled);
           return pf;
@@ -1562,9 +1562,9 @@ namespace vdIFC
         {
           for (int i = 0; i < (profile as IfcArbitraryProfileDefWithVoids).InnerCurves.Count; i++)
           {
-            vdArray<vdCurve> items5 = new vdArray<vdCurve>();
-            fillcurvepoints((profile as IfcArbitraryProfileDefWithVoids).InnerCurves[i], items5, 1);
-            innercurves.AddItem(items5);
+            vdArray<vdCurve> voidcurves = new vdArray<vdCurve>();
+            fillcurvepoints((profile as IfcArbitraryProfileDefWithVoids).InnerCurves[i], voidcurves, 1);
+            innercurves.AddItem(voidcurves);
           }
         }
       }
@@ -1609,26 +1609,26 @@ namespace vdIFC
         double depth = items.XDim;
         double width = items.YDim;
         Matrix mt = UtilsForOpen.PlaceMentMatrix(items.Position);
-        gPoints items2 = new gPoints(new gPoint[] { new gPoint(-depth * 0.5, -width * 0.5), new gPoint(depth * 0.5, -width * 0.5), new gPoint(depth * 0.5, width * 0.5), new gPoint(-depth * 0.5, width * 0.5), new gPoint(-depth * 0.5, -width * 0.5) });
-        vdPolyline fig3 = new vdPolyline(doc.Document, items2);
+        gPoints outline = new gPoints(new gPoint[] { new gPoint(-depth * 0.5, -width * 0.5), new gPoint(depth * 0.5, -width * 0.5), new gPoint(depth * 0.5, width * 0.5), new gPoint(-depth * 0.5, width * 0.5), new gPoint(-depth * 0.5, -width * 0.5) });
+        vdPolyline outerpoly = new vdPolyline(doc.Document, outline);
         if (items.OuterFilletRadius > 0)
         {
-          fig3.FilletRadius(items.OuterFilletRadius);
+          outerpoly.FilletRadius(items.OuterFilletRadius);
         }
         // The inner loop is smaller by twice the wall. For example, 100 x 50 with wall 5 gives 90
         // x 40. It is added as a void.
         depth -= items.WallThickness * 2;
         width -= items.WallThickness * 2;
-        items2 = new gPoints(new gPoint[] { new gPoint(-depth * 0.5, -width * 0.5), new gPoint(depth * 0.5, -width * 0.5), new gPoint(depth * 0.5, width * 0.5), new gPoint(-depth * 0.5, width * 0.5), new gPoint(-depth * 0.5, -width * 0.5) });
-        vdPolyline fig1 = new vdPolyline(doc.Document, items2);
+        outline = new gPoints(new gPoint[] { new gPoint(-depth * 0.5, -width * 0.5), new gPoint(depth * 0.5, -width * 0.5), new gPoint(depth * 0.5, width * 0.5), new gPoint(-depth * 0.5, width * 0.5), new gPoint(-depth * 0.5, -width * 0.5) });
+        vdPolyline innerpoly = new vdPolyline(doc.Document, outline);
         if (items.InnerFilletRadius > 0)
         {
-          fig1.FilletRadius(items.InnerFilletRadius);
+          innerpoly.FilletRadius(items.InnerFilletRadius);
         }
-        fig3.Transformby(mt);
-        fig1.Transformby(mt);
-        outercurves.AddItem(fig3);
-        innercurves.AddItem(new vdArray<vdCurve>(new vdCurve[] { fig1 }));
+        outerpoly.Transformby(mt);
+        innerpoly.Transformby(mt);
+        outercurves.AddItem(outerpoly);
+        innercurves.AddItem(new vdArray<vdCurve>(new vdCurve[] { innerpoly }));
       }
       else if (profile is IfcRectangleProfileDef)
       {
@@ -1636,8 +1636,8 @@ namespace vdIFC
         double depth = items.XDim;
         double width = items.YDim;
         Matrix mt = UtilsForOpen.PlaceMentMatrix(items.Position);
-        gPoints items2 = new gPoints(new gPoint[] { new gPoint(-depth * 0.5, -width * 0.5), new gPoint(depth * 0.5, -width * 0.5), new gPoint(depth * 0.5, width * 0.5), new gPoint(-depth * 0.5, width * 0.5), new gPoint(-depth * 0.5, -width * 0.5) });
-        vdPolyline fig = new vdPolyline(doc.Document, items2);
+        gPoints outline = new gPoints(new gPoint[] { new gPoint(-depth * 0.5, -width * 0.5), new gPoint(depth * 0.5, -width * 0.5), new gPoint(depth * 0.5, width * 0.5), new gPoint(-depth * 0.5, width * 0.5), new gPoint(-depth * 0.5, -width * 0.5) });
+        vdPolyline fig = new vdPolyline(doc.Document, outline);
         if (items is IfcRoundedRectangleProfileDef)
         {
           double radius = (items as IfcRoundedRectangleProfileDef).RoundingRadius;
@@ -1684,30 +1684,30 @@ namespace vdIFC
       {
         IfcCShapeProfileDef items = profile as IfcCShapeProfileDef;
         Matrix mt = UtilsForOpen.PlaceMentMatrix(items.Position);
-        Vertexes item2 = new Vertexes();
+        Vertexes outline = new Vertexes();
         // The open C path starts at the top of the lower lip and ends at the bottom of the upper
         // lip.
         gPoint p1 = new gPoint(items.Width * 0.5, -items.Depth * 0.5 + items.Girth);
-        item2.Add(p1);
+        outline.Add(p1);
         gPoint p2 = p1.Polar(Math.PI * 1.5,items.Girth);
-        item2.Add(p2);
+        outline.Add(p2);
         gPoint p3 = p2.Polar(Math.PI, items.Width);
-        item2.Add(p3);
+        outline.Add(p3);
         gPoint p4 = p3.Polar(Globals.HalfPI, items.Depth);
-        item2.Add(p4);
+        outline.Add(p4);
         gPoint p5 = p4.Polar(0, items.Width);
-        item2.Add(p5);
+        outline.Add(p5);
         gPoint p6 = p5.Polar(Math.PI * 1.5, items.Girth);
-        item2.Add(p6);
+        outline.Add(p6);
         // The path is offset inward by the wall thickness and reversed, then joined on to close
         // the outline. If the offset does not give exactly one result, no curve is added.
-        vdArray<Vertexes> polys = Offset.OffsetStatic.Offset(item2, items.WallThickness * -1);
+        vdArray<Vertexes> polys = Offset.OffsetStatic.Offset(outline, items.WallThickness * -1);
         if (polys != null && polys.Count == 1)
         {
           polys[0].Reverse();
-          item2.AddRange(polys[0]);
-          item2.makeClosed();
-          vdPolyline poly = new vdPolyline(doc.Document, item2);
+          outline.AddRange(polys[0]);
+          outline.makeClosed();
+          vdPolyline poly = new vdPolyline(doc.Document, outline);
           if (items.InternalFilletRadius > 0)
           {
             poly.FilletRadius(items.InternalFilletRadius);
@@ -2157,23 +2157,23 @@ namespace vdIFC
         int count = blockEntities.Count;
         for (int j = 0; j < count; j++)
         {
-          vdFigure item9 = blockEntities[j];
-          if (item9.Deleted)
+          vdFigure existing = blockEntities[j];
+          if (existing.Deleted)
           continue;
-          if (item9 is vdPolyface || item9 is IToPolyface)
+          if (existing is vdPolyface || existing is IToPolyface)
           {
             vdPolyface pf = new vdPolyface(doc.Document) {SelectingMode = PolyFaceSelectingMode.PolyFaceBasicInformation };
-            pf.MatchProperties(item9, doc.Document);
+            pf.MatchProperties(existing, doc.Document);
             pf.Layer = layer;
             fillstyle(doc, product, ritem, pf, tmpStyled);
             // Each existing solid is intersected with the box. When faces remain, the original is
             // marked deleted and replaced by the clipped mesh.
-            UtilsForOpen.CombinePolyfacesEx(pf, item9 is vdPolyface ? (vdPolyface)item9 : ((IToPolyface)item9).ToMesh(0), boundbox,
+            UtilsForOpen.CombinePolyfacesEx(pf, existing is vdPolyface ? (vdPolyface)existing : ((IToPolyface)existing).ToMesh(0), boundbox,
               BooleanOperation.VdOpBINTERSECTOpen, product, doc.Document);
 
             if (pf.FaceList.Count > 0)
             {
-              item9.Deleted = true;
+              existing.Deleted = true;
               blockEntities.AddItem(pf);
             }
           }
