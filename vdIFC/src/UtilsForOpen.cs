@@ -446,11 +446,10 @@ namespace vdIFC
         origin.y = matoper.LocalOrigin.Coordinates.Item2;
         origin.z = matoper.LocalOrigin.Coordinates.Item3;
       }
-      Matrix matrix11 = new Matrix();
-      matrix11.SetFrom(origin, X, Y);
+      Matrix matrix = new Matrix();
+      matrix.SetFrom(origin, X, Y);
       // Z is left unscaled here.
-      matrix11.ScaleMatrix(scale, scale, 1);
-      Matrix matrix = matrix11;
+      matrix.ScaleMatrix(scale, scale, 1);
       return matrix;
     }
 
@@ -590,12 +589,12 @@ namespace vdIFC
             {
               for (int j = 0; j < pf.vertices.Count; j++)
               {
-                ((gPoint)pf.vertices[j]).z = Zcoord;
+                pf.vertices[j].z = Zcoord;
                 pf.vertices[j] = Back.Transform(pf.vertices[j]);
               }
               int shift = vertexlist.Count;
               for (int j = 0; j < pf.vertices.Count; j++)
-                vertexlist.Add(((gPoint)pf.vertices[j]).x, ((gPoint)pf.vertices[j]).y, ((gPoint)pf.vertices[j]).z);
+                vertexlist.Add(pf.vertices[j].x, pf.vertices[j].y, pf.vertices[j].z);
               // The clipper's face list comes in groups of five: four signed indices then a
               // terminator. Each index is shifted by the vertices already in the list and keeps
               // its sign. For example, with 10 vertices already present, -3 becomes -13 and 4
@@ -782,7 +781,6 @@ namespace vdIFC
       }
       else if (curve is IfcIndexedPolyCurve)
       {
-        Vertexes vertexlistArr1 = new Vertexes();
         IfcIndexedPolyCurve PolyCurve = curve as IfcIndexedPolyCurve;
         if (PolyCurve.Points !=null)
         {
@@ -1228,7 +1226,7 @@ namespace vdIFC
         sect.StartParam = 0;
         // EndParam is a fraction of a full turn. For example, an angle of PI gives 0.5 and 2*PI
         // gives 1. A full turn stays a full turn; smaller angles are kept in range by FixAngle.
-        sect.EndParam = (double)(angle / Globals.TwoPI);
+        sect.EndParam = angle / Globals.TwoPI;
 
         vdCurves outerprofile = new vdCurves() { Operation = ClippingOperation.VdOpADD };
         foreach (vdCurve ccc in outer)
@@ -1399,7 +1397,7 @@ namespace vdIFC
           if (useFace != null)
           {
             for (int j = 0; j < useFace.vertices.Count; j++)
-              ((gPoint)useFace.vertices[j]).z = zcoord;
+              useFace.vertices[j].z = zcoord;
             mm2.GetInvertion().Transform(useFace.vertices);
             allfaces.AddItem(useFace);
           }
@@ -2345,7 +2343,7 @@ namespace vdIFC
     public static VectorDraw.Professional.vdFigures.vdInsert createMap(IfcRepresentationMap source, IfcProduct product, vdIFCDocument doc)
     {
       Matrix mtMap = UtilsForOpen.PlaceMentMatrix(source.MappingOrigin);
-      IfcRepresentation catalogue = source.MappedRepresentation as IfcRepresentation;
+      IfcRepresentation catalogue = source.MappedRepresentation;
       
       // Blocks are cached by the map's model index, so every mapped item that uses it shares one
       // definition.
