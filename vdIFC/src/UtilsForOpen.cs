@@ -1184,7 +1184,7 @@ namespace vdIFC
         IfcFacetedBrep solid = ritem as IfcFacetedBrep;
         fillFaces(ritem, solid.Outer.CfsFaces, pf.VertexList, pf.FaceList);
         // The face count is never negative, so this branch does not run.
-        if (pf.FaceList.Count < 0)
+        if (pf.FaceList.Count < MaxFaceListClear)
           pf.ClearVerticies();
 
         fillstyle(doc, product, solid, pf, tmpStyled);
@@ -2055,7 +2055,7 @@ namespace vdIFC
         }
         if (pf.FaceList.Count > 0)
         {
-          if (pf.FaceList.Count < 0)
+          if (pf.FaceList.Count < MaxFaceListClear)
             pf.ClearVerticies();
           pf.Transformby(mm);
           pf.Layer = layer;
@@ -2072,7 +2072,7 @@ namespace vdIFC
         }
         if (pf.FaceList.Count > 0)
         {
-          if (pf.FaceList.Count < 0)
+          if (pf.FaceList.Count < MaxFaceListClear)
             pf.ClearVerticies();
           pf.Transformby(mm);
           pf.Layer = layer;
@@ -2087,7 +2087,7 @@ namespace vdIFC
         fillFaces(ritem, faces.Outer.CfsFaces, pf.VertexList, pf.FaceList);
         if (pf.FaceList.Count > 0)
         {
-          if (pf.FaceList.Count < 0)
+          if (pf.FaceList.Count < MaxFaceListClear)
             pf.ClearVerticies();
           pf.Transformby(mm);
           pf.Layer = layer;
