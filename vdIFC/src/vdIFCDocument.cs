@@ -29,12 +29,12 @@ namespace vdIFC
 		public static readonly IFCGlobals globals = new IFCGlobals();
 
 		/// <summary>
-		/// GlobalIdTable maps id to item and GlobalIdTable2 maps item back to the id it was
+		/// GlobalIdTable maps id to item and GlobalIdByItem maps item back to the id it was
 		/// registered under; both must be updated together so each item appears at most once and
 		/// each id at most once.
 		/// </summary>
 		internal Dictionary<string, IIFCGlobalId> GlobalIdTable = new Dictionary<string, IIFCGlobalId>();
-		internal Dictionary<IIFCGlobalId, string> GlobalIdTable2 = new Dictionary<IIFCGlobalId, string>();
+		internal Dictionary<IIFCGlobalId, string> GlobalIdByItem = new Dictionary<IIFCGlobalId, string>();
 		private vdDocumentComponent documentComponent = new vdDocumentComponent();
 		private vdIFCRenderProperties mRenderProperties = new vdIFCRenderProperties();
 		private vdIFCProject mproject = new vdIFCProject();
@@ -52,16 +52,16 @@ namespace vdIFC
 		{
 			if (item == null)
 				return false;
-			if (GlobalIdTable2.ContainsKey(item))
+			if (GlobalIdByItem.ContainsKey(item))
 			{
-				string id = GlobalIdTable2[item];
+				string id = GlobalIdByItem[item];
 				if (GlobalIdTable.ContainsKey(id))
 				{
 					var ret = GlobalIdTable[id];
 					if (object.ReferenceEquals(ret, item))
 					{
 						GlobalIdTable.Remove(id);
-						GlobalIdTable2.Remove(item);
+						GlobalIdByItem.Remove(item);
 						return true;
 					}
 				}
@@ -78,12 +78,12 @@ namespace vdIFC
 			if (item == null)
 				return;
 			string id = item.IFCGlobalId;
-			if (!GlobalIdTable2.ContainsKey(item))
+			if (!GlobalIdByItem.ContainsKey(item))
 			{
 				if (!GlobalIdTable.ContainsKey(id))
 				{
 					GlobalIdTable.Add(id, item);
-					GlobalIdTable2.Add(item, id);
+					GlobalIdByItem.Add(item, id);
 				}
 				else
 				{
@@ -103,13 +103,13 @@ namespace vdIFC
 				}
 				// The item was registered under an older id; move both entries to the new id so
 				// the two tables stay in step.
-				string id2 = GlobalIdTable2[item];
-				if (GlobalIdTable.ContainsKey(id2))
+				string oldId = GlobalIdByItem[item];
+				if (GlobalIdTable.ContainsKey(oldId))
 				{
-					GlobalIdTable.Remove(id2);
-					GlobalIdTable2.Remove(item);
+					GlobalIdTable.Remove(oldId);
+					GlobalIdByItem.Remove(item);
 					GlobalIdTable.Add(id, item);
-					GlobalIdTable2.Add(item, id);
+					GlobalIdByItem.Add(item, id);
 					return;
 				}
 			}
@@ -1006,18 +1006,18 @@ namespace vdIFC
 					ifcBuilding.GlobalId = building.IFCGlobalId;
 					building.PropertiesGroup.FillIFCXproperties(ifcBuilding);
 
-					GeometryGym.Ifc.IfcPostalAddress addr2 = new GeometryGym.Ifc.IfcPostalAddress(dbIfc);
+					GeometryGym.Ifc.IfcPostalAddress buildingAddr = new GeometryGym.Ifc.IfcPostalAddress(dbIfc);
 					foreach (var item in building.Address.AddressLines)
 					{
-						addr2.mAddressLines.Add(item);
+						buildingAddr.mAddressLines.Add(item);
 					}
-					addr2.mCountry = building.Address.Country;
-					addr2.mInternalLocation = building.Address.InternalLocation;
-					addr2.mPostalBox = building.Address.PostalBox;
-					addr2.mPostalCode = building.Address.PostalCode;
-					addr2.mRegion = building.Address.Region;
-					addr2.mTown = building.Address.Town;
-					ifcBuilding.BuildingAddress = new GeometryGym.Ifc.IfcPostalAddress(dbIfc, addr2);
+					buildingAddr.mCountry = building.Address.Country;
+					buildingAddr.mInternalLocation = building.Address.InternalLocation;
+					buildingAddr.mPostalBox = building.Address.PostalBox;
+					buildingAddr.mPostalCode = building.Address.PostalCode;
+					buildingAddr.mRegion = building.Address.Region;
+					buildingAddr.mTown = building.Address.Town;
+					ifcBuilding.BuildingAddress = new GeometryGym.Ifc.IfcPostalAddress(dbIfc, buildingAddr);
 
 					for (int k = 0; k < building.BuildingStoreys.Count; k++)
 					{
@@ -1367,9 +1367,9 @@ namespace vdIFC
 								if (item is IvdProxyFigure)
 								{
 									var explodes = item.Explode();
-									foreach (vdFigure item2 in explodes)
+									foreach (vdFigure subitem in explodes)
 									{
-										productblk.Entities.AddItem(item2);
+										productblk.Entities.AddItem(subitem);
 									}
 								}
 								else
@@ -1391,9 +1391,9 @@ namespace vdIFC
 						if (item is IvdProxyFigure)
 						{
 							var explodes = item.Explode();
-							foreach (vdFigure item2 in explodes)
+							foreach (vdFigure subitem in explodes)
 							{
-								productblk.Entities.AddItem(item2);
+								productblk.Entities.AddItem(subitem);
 							}
 						}
 						else
