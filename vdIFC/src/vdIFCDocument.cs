@@ -916,10 +916,10 @@ namespace vdIFC
 			dbIfc.Factory.Person.GivenName = this.Project.PersonName;
 			this.Document.MeterProgress.start("Converting objects", this.GetAllEntitiesCount());
 
-			// Representation identifier handed to the render that gathers the exported geometry.
-			int IFC_MODEL_REPRESENTATION = 20;
+			// Curve resolution handed to the render that gathers the exported geometry.
+			int curveresolution = 20;
 
-			ifcrender irender = new ifcrender(this, dbIfc, IFC_MODEL_REPRESENTATION, filename, exportprops);
+			ifcrender irender = new ifcrender(this, dbIfc, curveresolution, filename, exportprops);
 			irender.StartDraw(true);
 
 			GeometryGym.Ifc.IfcProject ifcProject = new GeometryGym.Ifc.IfcProject(dbIfc, Project.Name);
