@@ -1229,8 +1229,7 @@ namespace vdIFC
 		}
 		private vdEntities GetAllEntities(bool checkVisibility)
 		{
-			var final = Project.GetAllEntities(checkVisibility);
-			return final;
+			return Project.GetAllEntities(checkVisibility);
 		}
 
 		public override void GetTableDependecies(vdTableDependeciesArgs args)
