@@ -853,7 +853,7 @@ namespace vdIFC
 
             // The scale divides the drawn size by the pixel size, so one texture repeat covers the
             // whole image rectangle.
-            DrawImagePolygon(sender, cImage, 0, new Vector(((double)cWidth) / cImage.Width, ((double)cHeight) / cImage.Height, 1), new gPoints(new gPoint[]{new gPoint(0,0),new gPoint(cWidth,0),new gPoint(cWidth,cHeight),new gPoint(0,cHeight) }) );
+            DrawImagePolygon(sender, cImage, 0, new Vector(cWidth / cImage.Width, cHeight / cImage.Height, 1), new gPoints(new gPoint[]{new gPoint(0,0),new gPoint(cWidth,0),new gPoint(cWidth,cHeight),new gPoint(0,cHeight) }) );
         }
         public override void DrawImagePolygon(object sender, ImageBind cImage, double angle, Vector scale, gPoints inpoints)
         {

@@ -394,7 +394,7 @@ namespace vdIFC
 				int offset = pface.VertexList.Count;
 				for (int i = 0; i < clip.vertices.Count; i++)
 				{					
-					pface.VertexList.Add((gPoint)Placement.Transform(mMatrixes[0].Transform(clip.vertices[i])));
+					pface.VertexList.Add(Placement.Transform(mMatrixes[0].Transform(clip.vertices[i])));
 					
 				}
 				for (int i = 0; i < clip.facelist.Count; i += 5)
@@ -411,7 +411,7 @@ namespace vdIFC
 				offset = pface.VertexList.Count;
 				for (int i = 0; i < clip.vertices.Count; i++)
 				{
-					pface.VertexList.Add((gPoint)Placement.Transform(mMatrixes.last().Transform(clip.vertices[i])));
+					pface.VertexList.Add(Placement.Transform(mMatrixes.last().Transform(clip.vertices[i])));
 
 				}
 				for (int i = 0; i < clip.facelist.Count; i += 5)
