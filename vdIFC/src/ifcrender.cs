@@ -164,9 +164,9 @@ namespace vdIFC
                             pLines.Add(System.Tuple.Create(p.x, p.y, p.z));
                         }
                         var wall_profile = new GeometryGym.Ifc.IfcPolyline(m_ifcdb, pLines);
-                        var axis2dPlacement3d = new GeometryGym.Ifc.IfcArbitraryClosedProfileDef();
-                        m_ifcdb.appendObject(axis2dPlacement3d);
-                        axis2dPlacement3d.OuterCurve = wall_profile;
+                        var profileDef = new GeometryGym.Ifc.IfcArbitraryClosedProfileDef();
+                        m_ifcdb.appendObject(profileDef);
+                        profileDef.OuterCurve = wall_profile;
                         var ifcmatrix = UtilsForSave.getMatrixAxisPlacement3D(w.m, m_ifcdb);
                         GeometryGym.Ifc.IfcExtrudedAreaSolid body = new GeometryGym.Ifc.IfcExtrudedAreaSolid();
                         m_ifcdb.appendObject(body);
@@ -174,7 +174,7 @@ namespace vdIFC
                         // Extrusion always follows the local Z axis of the placement.
                         body.ExtrudedDirection = new GeometryGym.Ifc.IfcDirection(m_ifcdb, 0, 0, 1);
                         body.Position = ifcmatrix;
-                        body.SweptArea = axis2dPlacement3d;
+                        body.SweptArea = profileDef;
                         ritems.Add(body);
                     }
                 }
@@ -338,23 +338,23 @@ namespace vdIFC
                             for (int j = 0; j < w.facelist.Count; j += 5)
                             {
                                 System.Collections.Generic.List<GeometryGym.Ifc.IfcFaceBound> boundsList = new System.Collections.Generic.List<GeometryGym.Ifc.IfcFaceBound>();
-                                System.Collections.Generic.List<GeometryGym.Ifc.IfcCartesianPoint> pList2 = new System.Collections.Generic.List<GeometryGym.Ifc.IfcCartesianPoint>();
+                                System.Collections.Generic.List<GeometryGym.Ifc.IfcCartesianPoint> loopPoints = new System.Collections.Generic.List<GeometryGym.Ifc.IfcCartesianPoint>();
                                 // The point list is 0-based, so one is subtracted from the
                                 // absolute 1-based index.
                                 int f1 = Math.Abs(w.facelist[j]) - 1;
                                 int f2 = Math.Abs(w.facelist[j + 1]) - 1;
                                 int f3 = Math.Abs(w.facelist[j + 2]) - 1;
                                 int f4 = Math.Abs(w.facelist[j + 3]) - 1;
-                                pList2.Add(pList[f1]);
-                                pList2.Add(pList[f2]);
-                                pList2.Add(pList[f3]);
+                                loopPoints.Add(pList[f1]);
+                                loopPoints.Add(pList[f2]);
+                                loopPoints.Add(pList[f3]);
                                 // A fourth index equal to the third or first marks a triangle;
                                 // only a real quad gets a fourth point.
                                 if (f4 != f3 && f4 != f1)
                                 {
-                                    pList2.Add(pList[f4]);
+                                    loopPoints.Add(pList[f4]);
                                 }
-                                var p = new GeometryGym.Ifc.IfcPolyloop(pList2);
+                                var p = new GeometryGym.Ifc.IfcPolyloop(loopPoints);
                                 boundsList.Add(new GeometryGym.Ifc.IfcFaceOuterBound(p, true));
                                 var face = new GeometryGym.Ifc.IfcFace(boundsList);
                                 fList.Add(face);
@@ -560,7 +560,7 @@ namespace vdIFC
         string FileName { get { return System.IO.Path.GetFileNameWithoutExtension(IFCFileName); } }
         string FolderPath { get { return System.IO.Path.GetDirectoryName(IFCFileName); } }
         vdIFCExportProperties mexportprops = new vdIFCExportProperties();
-        public ifcrender(vdIFCDocument vdifcdoc, GeometryGym.Ifc.DatabaseIfc db, int curveresolution, string folderPath,vdIFCExportProperties exportprops)
+        public ifcrender(vdIFCDocument vdifcdoc, GeometryGym.Ifc.DatabaseIfc db, int curveresolution, string filename,vdIFCExportProperties exportprops)
         {
             m_vdifcdoc = vdifcdoc;
             m_ifcdb = db;
@@ -568,7 +568,7 @@ namespace vdIFC
                 mexportprops = exportprops;
             MatchProperties(vdifcdoc.Document.ActiveRender);
             mcurveresolution = curveresolution;
-            IFCFileName = folderPath;
+            IFCFileName = filename;
         }
         override public void Dispose()
         {
