@@ -696,8 +696,7 @@ namespace vdIFC
                     var ifcLayer = new GeometryGym.Ifc.IfcPresentationLayerWithStyle(name, ifsrepres, new GeometryGym.Ifc.IfcSurfaceStyle(new GeometryGym.Ifc.IfcSurfaceStyleRendering(forecolor)));
                     ifsrepres.AssignLayer(ifcLayer);
 
-                    var map = stylesdict_stack.Peek();
-                    var current = map;
+                    var current = stylesdict_stack.Peek();
                     int key = PenStyle.GetHashCode();
                     if (vdlayer != null)
                         key = key * 17 + vdlayer.GetHashCode();
