@@ -405,7 +405,7 @@ namespace vdIFC
 					pface.FaceList.AddItem(-(Math.Abs(clip.facelist[i + 1]) + offset));
 					pface.FaceList.AddItem(-(Math.Abs(clip.facelist[i + 2]) + offset));
 					pface.FaceList.AddItem(-(Math.Abs(clip.facelist[i + 3]) + offset));
-					pface.FaceList.AddItem(-(+1));
+					pface.FaceList.AddItem(-1);
 				}
 
 				offset = pface.VertexList.Count;
@@ -420,7 +420,7 @@ namespace vdIFC
 					pface.FaceList.AddItem(-(Math.Abs(clip.facelist[i + 1]) + offset));
 					pface.FaceList.AddItem(-(Math.Abs(clip.facelist[i + 2]) + offset));
 					pface.FaceList.AddItem(-(Math.Abs(clip.facelist[i + 3]) + offset));
-					pface.FaceList.AddItem(-(+1));
+					pface.FaceList.AddItem(-1);
 				}
 
 			}
