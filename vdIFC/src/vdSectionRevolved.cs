@@ -263,7 +263,7 @@ namespace vdIFC
 			vdArray<gPoints> points = new vdArray<gPoints>();
 			foreach (vdCurves c in this.msections)
 			{
-				gPoints p = UtilsForOpen.getCurvesPathPoints(c, arcsamples, 5e-05);
+				gPoints p = UtilsForOpen.getCurvesPathPoints(c, arcsamples, UtilsForOpen.compareEquality);
 				p.makeClosed();
 				points.AddItem(p);				
 			}
