@@ -414,21 +414,21 @@ namespace vdIFC
             
             if (unit is IfcSIUnit)
             {
-                baseUnitName = ((IfcSIUnit)(object)unit).Name.ToString();
-                ifcscale = ((IfcSIUnit)(object)unit).getSIFactor();
+                baseUnitName = ((IfcSIUnit)unit).Name.ToString();
+                ifcscale = ((IfcSIUnit)unit).getSIFactor();
             }
             else if (unit is IfcConversionBasedUnit)
             {
-                if (((IfcConversionBasedUnit)(object)unit).ConversionFactor != null)
+                if (((IfcConversionBasedUnit)unit).ConversionFactor != null)
                 {
-                    IfcSIUnit siunit = ((IfcConversionBasedUnit)(object)unit).ConversionFactor.UnitComponent as IfcSIUnit;
+                    IfcSIUnit siunit = ((IfcConversionBasedUnit)unit).ConversionFactor.UnitComponent as IfcSIUnit;
                     if (siunit != null)
                         baseUnitName = siunit.Name.ToString();
                 }
                 if (baseUnitName == "")
-                    baseUnitName = ((IfcConversionBasedUnit)(object)unit).Name.ToString();
+                    baseUnitName = ((IfcConversionBasedUnit)unit).Name.ToString();
 
-                ifcscale = ((IfcConversionBasedUnit)(object)unit).getSIFactor();
+                ifcscale = ((IfcConversionBasedUnit)unit).getSIFactor();
             }
             return AddItem(unittypenum, baseUnitName, ifcscale);
         }
