@@ -322,7 +322,7 @@ namespace vdIFC
             if (path.Count != 2)
                 genmat = true;//Must generate the matrix each time because is located in xy plane better to have same ecs for all faces
 
-            vdArray<Matrix> vdArray = new vdArray<Matrix>();
+            vdArray<Matrix> matrices = new vdArray<Matrix>();
             bool singlesegment = path.Count == 2;
             if (singlesegment)
             {
@@ -339,12 +339,12 @@ namespace vdIFC
                 {
                     Matrix m1 = new Matrix();
                     m1.TranslateMatrix(p1);
-                    vdArray.AddItem(m1);
+                    matrices.AddItem(m1);
 
                     Matrix m2 = new Matrix();
                     m2.TranslateMatrix(p2);
-                    vdArray.AddItem(m2);
-                    return vdArray;
+                    matrices.AddItem(m2);
+                    return matrices;
                 }
 
             }
@@ -438,7 +438,7 @@ namespace vdIFC
 
                 ecs1.TranslateMatrix(p1);
 
-                vdArray.AddItem(ecs1);
+                matrices.AddItem(ecs1);
                 if (!singlesegment)
                 {
                     ecs1 = new Matrix();
@@ -465,7 +465,7 @@ namespace vdIFC
 
 
                     ecs1.TranslateMatrix(p2);
-                    vdArray.AddItem(ecs1);
+                    matrices.AddItem(ecs1);
                 }
 
                 ecs1 = new Matrix();
@@ -492,12 +492,12 @@ namespace vdIFC
                     ecs1.ApplyECS2WCS(v1, n1);
 
                 ecs1.TranslateMatrix(p3);
-                vdArray.AddItem(ecs1);
+                matrices.AddItem(ecs1);
                 // The inverse of this span's end frame is the reference for the next span's twist
                 // angle.
                 wcstoecsMatrix = ecs1.GetInvertion();
             }
-            return vdArray;
+            return matrices;
         }
 
 
@@ -522,7 +522,7 @@ namespace vdIFC
         }
         vdArray<gPoints> getSectionPoints(int arcsamples)
         {
-            vdArray<gPoints> vdArray1 = new vdArray<gPoints>();
+            vdArray<gPoints> sections = new vdArray<gPoints>();
 
             foreach (vdCurves curve in msections)
             {
@@ -530,9 +530,9 @@ namespace vdIFC
                 // Each section is closed here, so the quad loops can pair point j with j+1 all the
                 // way round the contour.
                 g.makeClosed();
-                vdArray1.AddItem(g);
+                sections.AddItem(g);
             }
-            return vdArray1;
+            return sections;
         }
 
         /// <summary>
