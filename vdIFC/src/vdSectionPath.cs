@@ -727,24 +727,24 @@ namespace vdIFC
                             // through to per-edge line snaps.
                             if (((int)mode & 0x1020) != 0)
                             {
-                                gPoint mid1 = new gPoint(pickPoi);
+                                gPoint snappoint = new gPoint(pickPoi);
 
-                                double z = mid1.z;
-                                bool parallel1 = false;
+                                double z = snappoint.z;
+                                bool intriangle = false;
                                 if (Globals.PointInTriangle(pickPoi, quadrant[0], quadrant[1], quadrant[2]) && Globals.InterpolatePointInTriangle(pickPoi, quadrant[0], quadrant[1], quadrant[2], ref z))
                                 {
-                                    parallel1 = true;
-                                    mid1.z = z;
+                                    intriangle = true;
+                                    snappoint.z = z;
                                 }
                                 else if (quadrant.Count > 3 && Globals.PointInTriangle(pickPoi, quadrant[2], quadrant[3], quadrant[0]) && Globals.InterpolatePointInTriangle(pickPoi, quadrant[2], quadrant[3], quadrant[0], ref z))
                                 {
-                                    parallel1 = true;
-                                    mid1.z = z;
+                                    intriangle = true;
+                                    snappoint.z = z;
                                 }
 
-                                if (parallel1)
+                                if (intriangle)
                                 {
-                                    osnaps.AddItem(new OsnapPoint(mid1, mode, Matrix.Identity, Matrix.Identity, OsnapPoint.PointCoordSystem.ECS, this, osnaps.RenderingObject as IvdRenderViewProperties));
+                                    osnaps.AddItem(new OsnapPoint(snappoint, mode, Matrix.Identity, Matrix.Identity, OsnapPoint.PointCoordSystem.ECS, this, osnaps.RenderingObject as IvdRenderViewProperties));
                                     return true;
                                 }
 
