@@ -721,11 +721,11 @@ namespace vdIFC
                             object2viewcs.Transform(quadrant);
 
 
-                            // The 0x1020 bit test picks the modes that snap to a point on the face
+                            // The NearOn|PerpOn test picks the modes that snap to a point on the face
                             // surface. The pick point's z is interpolated over either triangle of
                             // the quad, and the first hit returns at once. All other modes fall
                             // through to per-edge line snaps.
-                            if (((int)mode & 0x1020) != 0)
+                            if ((mode & (OsnapMode.NearOn | OsnapMode.PerpOn)) != OsnapMode.None)
                             {
                                 gPoint snappoint = new gPoint(pickPoi);
 
