@@ -171,7 +171,6 @@ namespace vdIFC
         protected override void OnOwnerChanged()
         {
             base.OnOwnerChanged();
-            vdBaseObject owner = Owner;
         }
         public override void InternalSetOwner(vdBaseObject owner)
         {
@@ -303,7 +302,6 @@ namespace vdIFC
         protected override void OnOwnerChanged()
         {
             base.OnOwnerChanged();
-            vdBaseObject owner = Owner;
         }
         public override void InternalSetOwner(vdBaseObject owner)
         {
