@@ -125,7 +125,7 @@ namespace vdIFC
 		{
 			get
 			{
-				return mitems[index] as vdIFCBuilding;
+				return mitems[index];
 			}
 		}
 

@@ -232,7 +232,7 @@ namespace vdIFC
                 if ((item != null) && (item.Owner == this))
                 {
                     item.InternalSetOwner(null);
-                    ((vdObject)item).Handle.InternalSetValue(0);
+                    item.Handle.InternalSetValue(0);
                 }
             }
             mdictionary.Clear();

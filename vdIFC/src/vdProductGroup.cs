@@ -106,7 +106,7 @@ namespace vdIFC
             set
             {
                 // The old value goes to history before the change so undo can restore it.
-                this.AddHistory("Placement", (object)value);
+                this.AddHistory("Placement", value);
                 // A null value is stored as a new identity matrix, so the getter never returns
                 // null.
                 if (value == null)
