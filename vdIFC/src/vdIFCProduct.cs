@@ -594,8 +594,7 @@ namespace vdIFC
             }
             set
             {
-                vdFigure.VisibilityEnum vis = (value == true) ? vdFigure.VisibilityEnum.Visible : vdFigure.VisibilityEnum.Invisible;
-                this.visibility = vis;
+                this.visibility = (value == true) ? vdFigure.VisibilityEnum.Visible : vdFigure.VisibilityEnum.Invisible;
             }
         }
 
