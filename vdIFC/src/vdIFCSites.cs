@@ -24,10 +24,10 @@ namespace vdIFC
     [TypeConverter(typeof(CollectionTypeConverter))]
     public sealed class vdIFCSites : vdIFCBaseObject, IIFCDocument, IvdProxySerializer, IVDSerialise, IvdNamedTable<vdIFCSite>, System.Collections.IEnumerable, IvdIFCSites
     {
-        private vdIFCSite mActive;
         /// <summary>
         /// The active site is cached here and only used while this collection still owns it.
         /// </summary>
+        private vdIFCSite mActive;
         private vdNamedTable<vdIFCSite> mitems = new vdNamedTable<vdIFCSite>();
         public override void Serialize(Serializer serializer)
         {
