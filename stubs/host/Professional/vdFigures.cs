@@ -721,7 +721,7 @@ namespace VectorDraw.Professional.vdFigures
             VertexList.Add(center.x, center.y, center.z - radius);
             for (int j = 1; j < nv; j++)
             {
-                double v = -Math.PI / 2 + Math.PI * j / nv;
+                double v = -Globals.HalfPI + Math.PI * j / nv;
                 for (int i = 0; i < nu; i++)
                 {
                     double u = Globals.TwoPI * i / nu;
