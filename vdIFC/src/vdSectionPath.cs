@@ -350,7 +350,7 @@ namespace vdIFC
             }
             // Paths whose points lie in a 2D plane within 5e-5 use the mitred per-vertex frames
             // instead of the span frames below.
-            if (UtilsForOpen.IsPoints2d(path, 0.00005))
+            if (UtilsForOpen.IsPoints2d(path, UtilsForOpen.compareEquality))
                 return Generate3dPathMatrixes2(path);
 
             bool isclosed = path.IsClosed();
@@ -510,7 +510,7 @@ namespace vdIFC
 
         gPoints getPathPoints(int arcsamples)
         {
-            gPoints nPoints = UtilsForOpen.getCurvesPathPoints(mpath, arcsamples, 0.00005);
+            gPoints nPoints = UtilsForOpen.getCurvesPathPoints(mpath, arcsamples, UtilsForOpen.compareEquality);
 
             nPoints.Trim(this.StartParam, this.EndParam);
             // A path that collapses to one point after trimming gets a tiny +Z segment of twice
@@ -526,7 +526,7 @@ namespace vdIFC
 
             foreach (vdCurves curve in msections)
             {
-                gPoints g = UtilsForOpen.getCurvesPathPoints(curve, arcsamples, 0.00005);
+                gPoints g = UtilsForOpen.getCurvesPathPoints(curve, arcsamples, UtilsForOpen.compareEquality);
                 // Each section is closed here, so the quad loops can pair point j with j+1 all the
                 // way round the contour.
                 g.makeClosed();
